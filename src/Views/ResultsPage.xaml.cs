@@ -1,0 +1,14 @@
+namespace Elmezo.Views
+{
+	public partial class ResultsPage : Xamarin.Forms.ContentPage
+	{
+		/// <summary>
+		/// Constructor
+		/// </summary>
+		public ResultsPage()
+		{
+			// Builds the page from its XAML markup; controls are unset before this call.
+			InitializeComponent();
+		}
+	}
+}
