@@ -101,8 +101,9 @@ namespace Elmezo.Model
                     singleResults.RemoveAt(singleResults.Count() - 1);
                 }
 
-                // A single DNF left in a mean of three makes this huge; averaging ticks can
-                // overflow.
+                // A DNF still counted (a mean of three with one DNF) makes the average a DNF.
+                if (singleResults.Any(x => x.ResultTimeSpan == TimeSpan.MaxValue))
+                    return TimeSpan.MaxValue;
                 var averageTicks = Convert.ToInt64(singleResults.Average(timespan => timespan.ResultTimeSpan.Ticks));
 
                 return new TimeSpan(averageTicks);
