@@ -1,0 +1,13 @@
+// Stand-in for Xamarin.CommunityToolkit's InvertedBoolConverter.
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace Xamarin.CommunityToolkit.Converters
+{
+    public class InvertedBoolConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => !(value is true);
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => !(value is true);
+    }
+}
