@@ -1,3 +1,7 @@
+using Elmezo.Entity;
+using Elmezo.Repositories;
+using Elmezo.Services;
+using Elmezo.Services.Interfaces;
 using Elmezo.ViewModels;
 using Elmezo.Views;
 using Prism;
@@ -22,6 +26,66 @@ namespace Elmezo
 
         protected override void OnResume()
         {
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // Shared state: every view model must see the same signed-in user and settings.
+            containerRegistry.RegisterSingleton<ICurrentAppUser, CurrentAppUser>();
+            containerRegistry.RegisterSingleton<IAppConfigurationService, AppConfigurationService>();
+
+            containerRegistry.Register<IUserRepository, UserRepository>();
+            containerRegistry.Register<IPlayerRepository, PlayerRepository>();
+            containerRegistry.Register<IRoomRepository, RoomRepository>();
+            containerRegistry.Register<IRoundRepository, RoundRepository>();
+            containerRegistry.Register<IPlayerAttemptRepository, PlayerAttemptRepository>();
+            containerRegistry.Register<IChatRepository, ChatRepository>();
+            containerRegistry.Register<IScrambleGenerator, ScrambleGenerator>();
+            containerRegistry.Register<IAdService, AdService>();
+
+            // Pages and popups are navigated to by their class names.
+            containerRegistry.RegisterForNavigation<NavPage>();
+            containerRegistry.RegisterForNavigation<MainTabbedPage>();
+            containerRegistry.RegisterForNavigation<LoadingPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<CreateAccountPage>();
+            containerRegistry.RegisterForNavigation<EmailSentPage>();
+            containerRegistry.RegisterForNavigation<ForgotPasswordPage>();
+            containerRegistry.RegisterForNavigation<CreatePlayerPage>();
+            containerRegistry.RegisterForNavigation<MaintenancePage>();
+            containerRegistry.RegisterForNavigation<NewAppVersionPage>();
+            containerRegistry.RegisterForNavigation<PlayOptionsPage>();
+            containerRegistry.RegisterForNavigation<ProfilePage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<EditProfilePage>();
+            containerRegistry.RegisterForNavigation<TimerSettingsPage>();
+            containerRegistry.RegisterForNavigation<AboutPage>();
+            containerRegistry.RegisterForNavigation<AcknowledgementsPage>();
+            containerRegistry.RegisterForNavigation<DonationPage>();
+            containerRegistry.RegisterForNavigation<CreateRoomPage>();
+            containerRegistry.RegisterForNavigation<RoomsPage>();
+            containerRegistry.RegisterForNavigation<JoinRoomPage>();
+            containerRegistry.RegisterForNavigation<InitializeScannerPage>();
+            containerRegistry.RegisterForNavigation<ScannerPage>();
+            containerRegistry.RegisterForNavigation<LobbyPage>();
+            //TODO containerRegistry.RegisterForNavigation<CompetitionRoomTabbedPage>();
+            containerRegistry.RegisterForNavigation<ResultsPage>();
+            //TODO containerRegistry.RegisterForNavigation<ScoreSheetResultPage>();
+            containerRegistry.RegisterForNavigation<TemplatePage>();
+            containerRegistry.RegisterForNavigation<AvatarSelectionPopUpPage>();
+            containerRegistry.RegisterForNavigation<CarePopUpPage>();
+            containerRegistry.RegisterForNavigation<CountrySelectionPopUpPage>();
+            containerRegistry.RegisterForNavigation<EnterRoomPasswordPopUpPage>();
+            containerRegistry.RegisterForNavigation<EventSelectionPopUpPage>();
+            containerRegistry.RegisterForNavigation<JoinRoomOptionsPopUpPage>();
+            containerRegistry.RegisterForNavigation<LowEnergyPopUpPage>();
+            containerRegistry.RegisterForNavigation<PlayerAttemptsPopUpPage>();
+            containerRegistry.RegisterForNavigation<RoomInformationPopUpPage>();
+            containerRegistry.RegisterForNavigation<RoomQRCodePopUpPage>();
+            containerRegistry.RegisterForNavigation<ScrambleAttemptPopUpPage>();
+            containerRegistry.RegisterForNavigation<ScrambleStatePopUpPage>();
+            containerRegistry.RegisterForNavigation<TemplatePopUpPage>();
+            containerRegistry.RegisterForNavigation<TimerTextSettingsPopUpPage>();
         }
 
         protected async override void OnInitialized()

@@ -2,7 +2,6 @@ using Prism.Navigation;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Prism.Commands;
-using Elmezo.Controls;
 
 namespace Elmezo.ViewModels
 {

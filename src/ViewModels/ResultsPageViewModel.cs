@@ -10,7 +10,6 @@ using Elmezo.Entity;
 using Elmezo.Entity.Enums;
 using Elmezo.Model;
 using Elmezo.Repositories;
-using Elmezo.AppConfiguration;
 using MarcTron.Plugin;
 using MarcTron.Plugin.Extra;
 using Plugin.CloudFirestore;
@@ -187,7 +186,7 @@ namespace Elmezo.ViewModels
             {
                 // Everything about the ad counter is skipped when interstitials are disabled, so
                 // the stored count does not grow.
-                if(AppSettings.IsInstertialAdsEnabled)
+                if(AppConfiguration.AppSettings.IsInstertialAdsEnabled)
                 {
                     _numberOfGamesPlayed = Preferences.Get("NumberOfGamesPlayed", 0);
                     _numberOfGamesPlayed++; // increment every time the page is navigated
@@ -266,7 +265,7 @@ namespace Elmezo.ViewModels
             // This is the same test Initialize used, so handlers are attached only when a load was
             // actually requested. It relies on Initialize having already updated
             // _numberOfGamesPlayed.
-            if (AppSettings.IsInstertialAdsEnabled && _numberOfGamesPlayed >= 3)
+            if (AppConfiguration.AppSettings.IsInstertialAdsEnabled && _numberOfGamesPlayed >= 3)
             {
                 // CrossMTAdmob.Current is shared by the whole app, so these handlers stay attached
                 // to this view model until BackToRoom or QuitRoom removes them with the same four
@@ -289,7 +288,7 @@ namespace Elmezo.ViewModels
         {
             try
             {
-                if (AppSettings.IsInstertialAdsEnabled)
+                if (AppConfiguration.AppSettings.IsInstertialAdsEnabled)
                 {
                     // The counter is checked again here because the handler can fire after the
                     // counter has already been reset to 0.
@@ -337,7 +336,7 @@ namespace Elmezo.ViewModels
                 return;
             }
 
-            if (AppSettings.IsInstertialAdsEnabled)
+            if (AppConfiguration.AppSettings.IsInstertialAdsEnabled)
             {
                 CrossMTAdmob.Current.OnInterstitialLoaded -= OnInterstitialLoaded;
                 CrossMTAdmob.Current.OnInterstitialClosed -= OnInterstitialClosed;
@@ -481,7 +480,7 @@ namespace Elmezo.ViewModels
                     // the player stays in the room.
                     CurrentAppUser.CurrentPlayer.CurrentRoomId = Guid.Empty;
 
-                    if (AppSettings.IsInstertialAdsEnabled)
+                    if (AppConfiguration.AppSettings.IsInstertialAdsEnabled)
                     {
                         CrossMTAdmob.Current.OnInterstitialLoaded -= OnInterstitialLoaded;
                         CrossMTAdmob.Current.OnInterstitialClosed -= OnInterstitialClosed;

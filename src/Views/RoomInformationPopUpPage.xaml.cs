@@ -15,6 +15,7 @@ using Rg.Plugins.Popup.Services;
 using System.Diagnostics.CodeAnalysis;
 using Rg.Plugins.Popup.Enums;
 using Elmezo.Entity;
+using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views
 {
