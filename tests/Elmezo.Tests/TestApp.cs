@@ -71,8 +71,11 @@ namespace Elmezo.Tests
         }
 
         /// <summary>Waits for the page and gives its view model.</summary>
-        public static TViewModel ViewModelOf<TPage, TViewModel>() where TPage : Page =>
-            HeadlessPlatform.Invoke(() => (TViewModel)WaitForPage<TPage>().BindingContext);
+        public static TViewModel ViewModelOf<TPage, TViewModel>() where TPage : Page
+        {
+            var page = WaitForPage<TPage>();
+            return HeadlessPlatform.Invoke(() => (TViewModel)page.BindingContext);
+        }
 
         /// <summary>Waits for a dialog shown since boot whose message contains the text.</summary>
         public static Dialog WaitForDialog(string text)
