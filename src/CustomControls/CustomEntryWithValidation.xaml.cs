@@ -310,7 +310,7 @@ namespace Elmezo.CustomControls
                     if (nicknameValue.Length < 3 || nicknameValue.Length > 30)
                     {
                         HasError = true;
-                        ErrorMessageLabel.Text = "Nickname should be 6-30 characters";
+                        ErrorMessageLabel.Text = "Nickname should be 3-30 characters";
                         return;
                     }
                     if (!Regex.IsMatch(nicknameValue, @"^[a-zA-Z0-9]+$"))
