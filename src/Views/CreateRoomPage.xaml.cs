@@ -1,7 +1,9 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreateRoomPage : ContentPage
     {
         public CreateRoomPage()
