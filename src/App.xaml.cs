@@ -10,6 +10,8 @@ using Prism.Unity;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+
 namespace Elmezo
 {
     public partial class App : PrismApplication
