@@ -59,6 +59,9 @@ namespace Elmezo.ViewModels
         #region --- Private helpers ----
         private async Task NavigateToCreateRoomPage()
         {
+            if (await IsOutOfEnergy())
+                return;
+
             try
             {
                 // Keeps IsBusy set while navigating; finally clears it even if navigation throws.
@@ -73,7 +76,23 @@ namespace Elmezo.ViewModels
 
         private async Task NavigateToJoinRoomOptions()
         {
+            if (await IsOutOfEnergy())
+                return;
+
             await _navigationService.NavigateAsync(nameof(Views.JoinRoomOptionsPopUpPage));
+        }
+
+        /// <summary>
+        /// With ads enabled a match costs energy, so a user with none left is offered a refill
+        /// instead.
+        /// </summary>
+        private async Task<bool> IsOutOfEnergy()
+        {
+            if (!AppConfiguration.AppSettings.IsAdvertisementEnabled || CurrentAppUser.CurrentUser.Energy > 0)
+                return false;
+
+            await _navigationService.NavigateAsync(nameof(Views.LowEnergyPopUpPage));
+            return true;
         }
 
         private async Task NavigateToRoomsPage()
