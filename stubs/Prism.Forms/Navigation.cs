@@ -158,7 +158,6 @@ namespace Prism.Navigation
                 else
                 {
                     await FillNavigationPage(first, segments.Skip(1), parameters, created);
-                    first.Parent = App;
                     await App.MainPage.Navigation.PushModalAsync(first);
                 }
             }
