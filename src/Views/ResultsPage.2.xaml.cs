@@ -13,11 +13,6 @@ namespace Elmezo.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResultsPage : ContentPage
     {
-        public ResultsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one ranking row in code; the returned root is meant to be the view a DataTemplate
         /// creates, so each row gets fresh controls bound to a PlayerAo5Model.

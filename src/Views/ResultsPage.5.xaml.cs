@@ -7,6 +7,8 @@ using static System.Runtime.CompilerServices.RuntimeHelpers;
 
 namespace Elmezo.Views
 {
+    using DataTemplate = Xamarin.Forms.DataTemplate;
+
     /// <summary>
     /// Pageutilisé pour afficher le résultat 
     /// </summary>
