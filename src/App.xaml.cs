@@ -70,7 +70,7 @@ namespace Elmezo
             containerRegistry.RegisterForNavigation<LobbyPage>();
             //TODO containerRegistry.RegisterForNavigation<CompetitionRoomTabbedPage>();
             containerRegistry.RegisterForNavigation<ResultsPage>();
-            //TODO containerRegistry.RegisterForNavigation<ScoreSheetResultPage>();
+            containerRegistry.RegisterForNavigation<ScoreSheetResultPage>();
             containerRegistry.RegisterForNavigation<TemplatePage>();
             containerRegistry.RegisterForNavigation<AvatarSelectionPopUpPage>();
             containerRegistry.RegisterForNavigation<CarePopUpPage>();

@@ -12,7 +12,8 @@ namespace Elmezo.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value throws here, because ToString is called on it without a null check.
+            // A null value, such as an event not set yet, gives no name.
+            if (value == null) return null;
             switch (value.ToString())
             {
                 case "222":

@@ -64,9 +64,11 @@ namespace Elmezo.Views
                 GridLinesVisibility = GridLinesVisibility.Horizontal,
                 HeaderBackgroundColor = (Color)Application.Current.Resources["RoyalBlueSecondary"]
             };
-            foreach (var mappingName in new[] { "Position", "PlayerName", "S1", "S2", "S3", "S4", "S5", "Best", "Worst", "Ave" })
+            foreach (var (mappingName, header) in new[] { ("Position", IndexHeaderTemplate), ("PlayerName", PlayerHeaderTemplate),
+                ("S1", FirstSolveHeaderTemplate), ("S2", SecondSolveHeaderTemplate), ("S3", Solve3HeaderTemplate), ("S4", Solve4HeaderTemplate),
+                ("S5", Solve5HeaderTemplate), ("Best", BestHeaderTemplate), ("Worst", WorstHeaderTemplate), ("Ave", AverageHeaderTemplate) })
             {
-                average5Grid.Columns.Add(new GridTextColumn { MappingName = mappingName });
+                average5Grid.Columns.Add(new GridTextColumn { MappingName = mappingName, HeaderTemplate = header });
             }
             layout.Children.Add(average5Grid);
 
@@ -88,9 +90,11 @@ namespace Elmezo.Views
                 GridLinesVisibility = GridLinesVisibility.Horizontal,
                 HeaderBackgroundColor = (Color)Application.Current.Resources["RoyalBlueSecondary"]
             };
-            foreach (var mappingName in new[] { "Position", "PlayerName", "S1", "S2", "S3", "Best", "Worst", "Ave" })
+            foreach (var (mappingName, header) in new[] { ("Position", IndexHeaderTemplate), ("PlayerName", PlayerHeaderTemplate),
+                ("S1", FirstSolveHeaderTemplate), ("S2", SecondSolveHeaderTemplate), ("S3", Solve3HeaderTemplate),
+                ("Best", BestHeaderTemplate), ("Worst", WorstHeaderTemplate), ("Ave", AverageHeaderTemplate) })
             {
-                mean3Grid.Columns.Add(new GridTextColumn { MappingName = mappingName });
+                mean3Grid.Columns.Add(new GridTextColumn { MappingName = mappingName, HeaderTemplate = header });
             }
             layout.Children.Add(mean3Grid);
 

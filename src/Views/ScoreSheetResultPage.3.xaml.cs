@@ -4,6 +4,7 @@ using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 
 namespace Elmezo.Views {
+    using DataTemplate = Xamarin.Forms.DataTemplate;
 
     public partial class ScoreSheetResultPage : global::Xamarin.Forms.ContentPage {
 

@@ -1,5 +1,3 @@
-using Elmezo.Models;
-using Elmezo.Utils;
 using Rg.Plugins.Popup.Extensions;
 using Syncfusion.SfDataGrid.XForms;
 using System.Reactive.Linq;
@@ -9,6 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views
 {
+    using DataTemplate = Xamarin.Forms.DataTemplate;
+
     public partial class ScoreSheetResultPage : ContentPage
     {
         /// <summary>
@@ -25,20 +25,6 @@ namespace Elmezo.Views
         private DataTemplate WorstHeaderTemplate => CreateHeaderTemplate("Worst");
 
         private DataTemplate AverageHeaderTemplate => CreateHeaderTemplate("Ave");
-
-        private DataTemplate CreateHeaderTemplate(string text)
-        {
-            // The factory runs once per header label, so the accent colour is read at that moment
-            // rather than when the template is made.
-            return new DataTemplate(() => new Label
-            {
-                FontFamily = "MontserratSemiBold",
-                HorizontalTextAlignment = TextAlignment.Center,
-                Text = text,
-                TextColor = GetAccentColor(),
-                VerticalTextAlignment = TextAlignment.Center
-            });
-        }
 
         /// <summary>
         /// The page's own resources are checked first, so a page-level "AccentColor" overrides the
