@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Elmezo.DependencyService;
+using Elmezo.Entity;
+using Elmezo.Repositories;
+using Elmezo.Services.Interfaces;
+using Elmezo.ViewModels;
+using Elmezo.Views;
+using Plugin.CloudFirestore;
+using Plugin.FirebaseAuth;
+using Prism.Ioc;
+using Prism.Navigation;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
+using Xunit;
+
+namespace Elmezo.Tests
+{
+    /// <summary>Energy and ads: the low-energy pop-up, the play-options gate and the interstitial service.</summary>
+    public class EnergyTests
+    {
+        /// <summary>Signs a user with a player and the given energy in through the login page, and closes the welcome pop-up.</summary>
+        private static User SignIn(int energy)
+        {
+            var email = $"e{Guid.NewGuid():N}@mail.example";
+            var user = HeadlessPlatform.Invoke(() =>
+            {
+                var account = CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, "secret1").Result.User;
+                account.SendEmailVerificationAsync().Wait();
+                var record = new User { Id = Guid.NewGuid(), Uid = account.Uid, Email = email, DisplayName = "Racer", Energy = energy };
+                new UserRepository().AddOrUpdateUser(record).Wait();
+                return record;
+            });
+            TestApp.Boot();
+            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
+            TestApp.On(() => { login.Email = email; login.Password = "secret1"; });
+            TestApp.Run(login.LoginCommand);
+            TestApp.WaitForPage<CarePopUpPage>();
+            TestApp.On(() => ((PopupPage)TestApp.CurrentPage).TapBackground());
+            TestApp.WaitForPage<PlayOptionsPage>();
+            return user;
+        }
+
+        private static int StoredEnergy(User user) => HeadlessPlatform.Invoke(() =>
+            CrossCloudFirestore.Current.Instance.Collection("Users").Document(user.Id.ToString()).GetAsync()).Result.ToObject<User>().Energy;
+
+        [Fact]
+        public void NoEnergyLeftOpensTheLowEnergyPopUpAndClaimingRefillsIt()
+        {
+            var user = SignIn(energy: 0);
+            var playOptions = TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>();
+            var statuses = new List<string>();
+            Action<Page> shown = page =>
+            {
+                if (page.BindingContext is LowEnergyPopUpPageViewModel lowEnergy && statuses.Count == 0)
+                {
+                    statuses.Add(lowEnergy.AdStatus);
+                    lowEnergy.PropertyChanged += (s, e) => statuses.Add(lowEnergy.AdStatus);
+                }
+            };
+            PageNavigationService.Navigated += shown;
+            TestApp.Run(playOptions.NavigateToCreateRoomPageCommand);
+            var popUp = TestApp.ViewModelOf<LowEnergyPopUpPage, LowEnergyPopUpPageViewModel>();
+            PageNavigationService.Navigated -= shown;
+            HeadlessPlatform.WaitUntil(() => popUp.AdStatus == "Failed", what: "no ad to load");
+            Assert.Equal(new[] { "Loading", "Failed" }, statuses.Distinct());
+
+            TestApp.Run(popUp.ExecuteActionCommand);
+            HeadlessPlatform.WaitUntil(() => popUp.AdStatus == "Rewarded", what: "energy refilled");
+            Assert.Equal(5, StoredEnergy(user));
+            Assert.Equal(5, HeadlessPlatform.Invoke(() => popUp.CurrentAppUser.CurrentUser.Energy));
+            Assert.Contains("Energy Refilled", HeadlessPlatform.Invoke(() =>
+                ((ContentPage)TestApp.CurrentPage).Content.LogicalChildren().OfType<Label>().Select(label => label.Text).ToList()));
+
+            TestApp.Run(popUp.ExecuteActionCommand);
+            TestApp.WaitForPage<PlayOptionsPage>();
+            TestApp.Run(playOptions.NavigateToJoinRoomOptionsPage);
+            TestApp.WaitForPage<JoinRoomOptionsPopUpPage>();
+        }
+
+        [Fact]
+        public void JoiningWithNoEnergyLeftOpensTheLowEnergyPopUpToo()
+        {
+            SignIn(energy: 0);
+            var playOptions = TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>();
+            TestApp.Run(playOptions.NavigateToJoinRoomOptionsPage);
+            TestApp.WaitForPage<LowEnergyPopUpPage>();
+        }
+
+        private class CountingInterstitial : IAdInterstitial
+        {
+            public int Shown;
+            public void ShowInterstitialAd() => Shown++;
+            public void ShowInterstitialVideoAd() => Shown++;
+        }
+
+        [Fact]
+        public void AdServiceShowsInterstitialsOnlyWhenAdsAreEnabled()
+        {
+            TestApp.Boot();
+            TestApp.WaitForPage<LoginPage>();
+            var interstitial = new CountingInterstitial();
+            TestApp.On(() =>
+            {
+                Xamarin.Forms.DependencyService.RegisterSingleton<IAdInterstitial>(interstitial);
+                try
+                {
+                    var adService = Prism.PrismApplicationBase.Current.Container.Resolve<IAdService>();
+                    adService.ShowInterstitialAd();
+                    adService.ShowInterstitialVideoAd();
+                    Assert.Equal(0, interstitial.Shown);
+                    adService.IsAdvertisementEnabled = true;
+                    adService.ShowInterstitialAd();
+                    adService.ShowInterstitialVideoAd();
+                    Assert.Equal(2, interstitial.Shown);
+                }
+                finally
+                {
+                    Xamarin.Forms.DependencyService.Register<IAdInterstitial, Host.AdInterstitial>();
+                }
+            });
+        }
+    }
+
+    internal static class ElementExtensions
+    {
+        public static IEnumerable<Element> LogicalChildren(this Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(LogicalChildren));
+    }
+}
