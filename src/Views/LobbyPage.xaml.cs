@@ -6,8 +6,15 @@ using Xamarin.Forms.Shapes;
 
 namespace Elmezo.Views
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class LobbyPage : ContentPage
     {
+        public LobbyPage()
+        {
+            InitializeComponent();
+            BindableLayout.SetItemTemplate(playersLayout, new Xamarin.Forms.DataTemplate(LoadPlayerTemplate));
+        }
+
         /// <summary>
         /// Looks in this page's own resources first, then the application's. The application
         /// indexer throws if the key is missing there too, so every key used below must exist in
