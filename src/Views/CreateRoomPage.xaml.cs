@@ -2,6 +2,7 @@ using Xamarin.Forms;
 
 namespace Elmezo.Views
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class CreateRoomPage : ContentPage
     {
         public CreateRoomPage()
