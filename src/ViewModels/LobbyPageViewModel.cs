@@ -657,7 +657,7 @@ namespace Elmezo.ViewModels
                         // Sender names come from the current Players list. A sender who is not in
                         // the list, or messages that load before the first players snapshot, get
                         // an empty name and the placeholder avatar.
-                        var player = Players.FirstOrDefault(p => p.Id == chatObj.SenderId);
+                        var player = Players?.FirstOrDefault(p => p.Id == chatObj.SenderId);
                         ChatModels.Add(new ChatModel
                         {
                             Chat = obs.Object,
