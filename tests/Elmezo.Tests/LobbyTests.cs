@@ -1,0 +1,262 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Acr.UserDialogs;
+using Elmezo.DataTemplate;
+using Elmezo.Entity;
+using Elmezo.Entity.Enums;
+using Elmezo.Model;
+using Elmezo.Repositories;
+using Elmezo.ViewModels;
+using Elmezo.Views;
+using Firebase.Database;
+using Firebase.Database.Query;
+using Plugin.CloudFirestore;
+using Plugin.FirebaseAuth;
+using Prism.Navigation;
+using Xamarin.Forms;
+using Xamarin.Forms.Headless;
+using Xunit;
+
+namespace Elmezo.Tests
+{
+    /// <summary>
+    /// The lobby. The app is one client; the other players are other clients of the same database, played
+    /// through the app's repositories.
+    /// </summary>
+    public class LobbyTests
+    {
+        static readonly PlayerRepository Players = new PlayerRepository();
+        static readonly RoomRepository Rooms = new RoomRepository();
+        static readonly ChatRepository Chats = new ChatRepository();
+
+        [Fact]
+        public void PlayersAreLiveHostFirstWithOpenSlotsAndOnlyRealPlayersCountForReadiness()
+        {
+            var host = SignIn("Hugo");
+            var lobby = CreateRoom();
+            var ann = AddPlayer(host.Id, "Ann", "NotReady", firstInTheCollection: true);
+            HeadlessPlatform.WaitUntil(() => lobby.Players.Any(p => p.Id == ann.Id), what: "Ann in the list");
+            TestApp.On(() =>
+            {
+                Assert.Equal(new[] { "Hugo", "Ann", null, null, null, null }, lobby.Players.Select(p => p.Nickname));
+                Assert.True(lobby.IsHostPresent);
+                Assert.False(lobby.IsGameReadyToStart);
+                Assert.Equal(6, TestApp.CurrentPage.FindByName<FlexLayout>("playersLayout").Children.Count);
+            });
+
+            Players.UpdatePlayerStatusInRoomAsync(host.Id, ann, PlayerStatus.Ready).Wait();
+            HeadlessPlatform.WaitUntil(() => lobby.IsGameReadyToStart, what: "everyone ready, the open slots aside");
+        }
+
+        [Fact]
+        public void ReadinessIsWrittenToTheRoomAndShownOnEveryClient()
+        {
+            var room = HostElsewhere();
+            var me = SignIn("Jo");
+            var lobby = JoinRoom(room.Id);
+            string Stored() => Players.GetAllPlayersInRoomAsync(room.Id.ToString()).Result.Single(p => p.Id == me.Id).PlayerStatus;
+            Assert.Equal("NotReady", Stored());
+
+            TestApp.Run(lobby.PlayerReadyCommand);
+            HeadlessPlatform.WaitUntil(() => Stored() == "Ready" && lobby.IsGameReadyToStart
+                && lobby.Players.Single(p => p.Id == me.Id).PlayerStatus == "Ready", what: "ready everywhere");
+
+            TestApp.Run(lobby.PlayerNotReadyCommand);
+            HeadlessPlatform.WaitUntil(() => Stored() == "NotReady" && !lobby.IsGameReadyToStart
+                && lobby.Players.Single(p => p.Id == me.Id).PlayerStatus == "NotReady", what: "not ready everywhere");
+        }
+
+        [Fact]
+        public void HostKicksAJoinerAfterConfirming()
+        {
+            var host = SignIn("Kim");
+            var lobby = CreateRoom();
+            var ann = AddPlayer(host.Id, "Ann", "Ready");
+            HeadlessPlatform.WaitUntil(() => lobby.Players.Any(p => p.Id == ann.Id), what: "Ann in the list");
+            var card = HeadlessPlatform.Invoke(() => lobby.Players.Single(p => p.Id == ann.Id));
+
+            TestApp.Run(lobby.KickPlayerCommand, card);
+            TestApp.WaitForDialog("Do you want to kick Ann?").Tap("NO");
+            TestApp.Run(lobby.KickPlayerCommand, card);
+            TestApp.WaitForDialog("Do you want to kick Ann?").Tap("YES");
+            HeadlessPlatform.WaitUntil(() => !lobby.Players.Any(p => p.Id == ann.Id), what: "Ann gone from the list");
+            Assert.Equal(new[] { host.Id }, InRoom(host.Id).Select(p => p.Id));
+        }
+
+        [Fact]
+        public void AJoinerCannotKickAndIsToldWhenKickedButNotWhenLeaving()
+        {
+            var room = HostElsewhere();
+            var me = SignIn("Jo");
+            var lobby = JoinRoom(room.Id);
+            var before = UserDialogs.Shown.Count;
+            TestApp.Run(lobby.KickPlayerCommand, HeadlessPlatform.Invoke(() => lobby.Players.Single(p => p.Id == room.Id)));
+            Assert.Equal(before, UserDialogs.Shown.Count);
+            Assert.Equal(2, InRoom(room.Id).Count());
+
+            TestApp.Run(lobby.LeaveRoomCommand);
+            TestApp.WaitForDialog("Do you want to leave the room?").Tap("LEAVE");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Assert.Equal(new[] { room.Id }, InRoom(room.Id).Select(p => p.Id));
+
+            JoinRoom(room.Id);
+            Players.DeletePlayerInRoomAsync(room.Id, me.Id).Wait();
+            TestApp.WaitForDialog("You have been kicked by the host.");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Assert.Single(UserDialogs.Shown.Skip(before), d => d.Message == "You have been kicked by the host.");
+        }
+
+        [Fact]
+        public void HostLeavesAfterConfirmingAndClearsTheChat()
+        {
+            var host = SignIn("Lea");
+            var lobby = CreateRoom();
+            Chats.AddChatInRound(host.Id.ToString(), new Chat { Content = "bye", SenderId = Guid.NewGuid() }).Wait();
+            HeadlessPlatform.WaitUntil(() => lobby.ChatModels?.Count == 1, what: "the message");
+
+            TestApp.Run(lobby.LeaveRoomCommand);
+            TestApp.WaitForDialog("Do you want to leave the room?").Tap("CANCEL");
+            Assert.Single(InRoom(host.Id));
+            TestApp.Run(lobby.LeaveRoomCommand);
+            TestApp.WaitForDialog("Do you want to leave the room?").Tap("LEAVE");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Assert.Empty(InRoom(host.Id));
+            Assert.Empty(Chats.GetAllChatsByRoundId(host.Id.ToString()).Result);
+        }
+
+        [Fact]
+        public void OthersLeaveWhenTheHostEndsTheGame()
+        {
+            var room = HostElsewhere();
+            Chats.AddChatInRound(room.Id.ToString(), new Chat { Content = "welcome", SenderId = room.Id }).Wait();
+            SignIn("Jo");
+            var lobby = JoinRoom(room.Id);
+            Chats.AddChatInRound(room.Id.ToString(), new Chat { Content = "bye", SenderId = room.Id }).Wait();
+            HeadlessPlatform.WaitUntil(() => lobby.ChatModels?.Count == 2, what: "the messages");
+            // The message already there came before the first list of players, so its sender has no name yet.
+            TestApp.On(() => Assert.Equal(new[] { "", "Hana" }, lobby.ChatModels.Select(m => m.Username)));
+
+            // The host leaves as LeaveRoom does it: the chat goes, then its player.
+            new FirebaseClient("host").Child("Chats").Child(room.Id.ToString()).DeleteAsync().Wait();
+            Players.DeletePlayerInRoomAsync(room.Id, room.Id).Wait();
+            TestApp.WaitForDialog("Host decided to end the game.");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Assert.Empty(InRoom(room.Id));
+            TestApp.On(() => Assert.Empty(lobby.ChatModels));
+            TestApp.On(() => Assert.False(lobby.IsHostPresent));
+        }
+
+        [Fact]
+        public void ChatReachesEveryClientWithNamesAvatarsCooldownAndUnreadCount()
+        {
+            var host = SignIn("Max");
+            var lobby = CreateRoom();
+            var ann = AddPlayer(host.Id, "Ann", "NotReady");
+            HeadlessPlatform.WaitUntil(() => lobby.Players.Any(p => p.Id == ann.Id), what: "Ann in the list");
+
+            Chats.AddChatInRound(host.Id.ToString(), new Chat { Content = "hello", SenderId = ann.Id }).Wait();
+            HeadlessPlatform.WaitUntil(() => lobby.ChatModels?.Count == 1 && lobby.UnreadMessagesCount == 1, what: "Ann's message, unread");
+            TestApp.Run(lobby.ToggleChatViewVisibilityCommand);
+            TestApp.On(() => Assert.Equal(("Ann", "Ann.png", 0), (lobby.ChatModels[0].Username, lobby.ChatModels[0].AvatarImage, lobby.UnreadMessagesCount)));
+
+            TestApp.On(() => lobby.Message = "hi Ann");
+            TestApp.Run(lobby.SendMessageCommand);
+            HeadlessPlatform.WaitUntil(() => lobby.ChatModels.Count == 2, what: "my message");
+            TestApp.On(() =>
+            {
+                Assert.Equal(("Max", "hi Ann", ""), (lobby.ChatModels[1].Username, lobby.ChatModels[1].Chat.Content, lobby.Message));
+                Assert.Equal(0, lobby.UnreadMessagesCount);
+                var list = (CollectionView)((StackLayout)((Grid)TestApp.CurrentPage.FindByName<ChatView>("chatView").Content).Children[0]).Children[0];
+                var selector = (ChatDataTemplateSelector)list.ItemTemplate;
+                Assert.Equal(selector.OthersMessageDataTemplate, selector.SelectTemplate(lobby.ChatModels[0], list));
+                Assert.Equal(selector.UserMessageDataTemplate, selector.SelectTemplate(lobby.ChatModels[1], list));
+            });
+            Assert.Equal(new[] { "hello", "hi Ann" }, Chats.GetAllChatsByRoundId(host.Id.ToString()).Result.Select(c => c.Content));
+
+            HeadlessPlatform.WaitUntil(() => lobby.ChatEntryPlaceholder == "Send a message in 4", what: "the countdown");
+            TestApp.On(() => lobby.Message = "too soon");
+            TestApp.Run(lobby.SendMessageCommand);
+            HeadlessPlatform.WaitUntil(() => lobby.ChatEntryPlaceholder == "Type message...", TimeSpan.FromSeconds(8), "the end of the countdown");
+            TestApp.On(() => lobby.Message = "  ");
+            TestApp.Run(lobby.SendMessageCommand);
+            Thread.Sleep(300);
+            Assert.Equal(2, Chats.GetAllChatsByRoundId(host.Id.ToString()).Result.Count);
+        }
+
+        // ---- helpers ----
+
+        /// <summary>Boots the app, signs up a verified account with its user record, and signs in on LoginPage.</summary>
+        static User SignIn(string nickname)
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            TestApp.Boot();
+            var login = Vm<LoginPage, LoginPageViewModel>();
+            var email = $"{Guid.NewGuid():N}@lobby.example";
+            var account = CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, "secret").Result.User;
+            account.SendEmailVerificationAsync().Wait();
+            var user = new User { Id = Guid.NewGuid(), Uid = account.Uid, Email = email, ProviderId = account.ProviderId, DisplayName = nickname, PhotoUrl = nickname + ".png", Energy = 5 };
+            new UserRepository().AddOrUpdateUser(user).Wait();
+            TestApp.On(() => { login.Email = email; login.Password = "secret"; });
+            TestApp.Run(login.LoginCommand);
+            TestApp.Run(Vm<CarePopUpPage, CarePopUpPageViewModel>().ClosePopUpCommand);
+            TestApp.WaitForPage<PlayOptionsPage>();
+            return user;
+        }
+
+        /// <summary>Creates a room (6 players, average of 5, 3x3) on CreateRoomPage and waits in its lobby.</summary>
+        static LobbyPageViewModel CreateRoom()
+        {
+            TestApp.Run(Vm<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToCreateRoomPageCommand);
+            var create = Vm<CreateRoomPage, CreateRoomPageViewModel>();
+            HeadlessPlatform.WaitUntil(() => create.RoomTitles != null, what: "the room form");
+            TestApp.Run(create.CreateRoomCommand);
+            return Lobby();
+        }
+
+        /// <summary>Joins a room by its ID on JoinRoomPage and waits in its lobby.</summary>
+        static LobbyPageViewModel JoinRoom(Guid roomId)
+        {
+            TestApp.Run(Vm<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToJoinRoomOptionsPage);
+            TestApp.Run(Vm<JoinRoomOptionsPopUpPage, JoinRoomOptionsPopUpPageViewModel>().JoinUsingRoomIdCommand);
+            var join = Vm<JoinRoomPage, JoinRoomPageViewModel>();
+            TestApp.On(() => join.RoomIdEntered = roomId.ToString());
+            TestApp.Run(join.JoinRoomCommand);
+            return Lobby();
+        }
+
+        /// <summary>Waits for the page and gives its view model (TestApp.ViewModelOf waits on the main thread, which WaitUntil refuses).</summary>
+        static TViewModel Vm<TPage, TViewModel>() where TPage : Page
+        {
+            var page = TestApp.WaitForPage<TPage>();
+            return HeadlessPlatform.Invoke(() => (TViewModel)page.BindingContext);
+        }
+
+        static LobbyPageViewModel Lobby()
+        {
+            var lobby = Vm<LobbyPage, LobbyPageViewModel>();
+            HeadlessPlatform.WaitUntil(() => lobby.Players != null, what: "the players");
+            return lobby;
+        }
+
+        /// <summary>Another client hosts a room (4 players, mean of 3, 2x2), written as CreateRoomPage writes it.</summary>
+        static Room HostElsewhere()
+        {
+            var room = new Room { Id = Guid.NewGuid(), RoomName = "Hana's room", EventNameCode = "222", MaxPlayers = 4, NumberOfSolves = 3, Status = "InLobby", RoomOwner = "Hana" };
+            Rooms.AddOrUpdateRoom(room).Wait();
+            Players.AddOrUpdatePlayerInRoomAsync(room.Id, new Player { Id = room.Id, Nickname = "Hana", Avatar = "Hana.png", PlayerRole = "Host", PlayerStatus = "Ready" }).Wait();
+            return room;
+        }
+
+        static System.Collections.Generic.IEnumerable<Player> InRoom(Guid roomId) => Players.GetAllPlayersInRoomAsync(roomId.ToString()).Result;
+
+        /// <summary>Another client joins the room.</summary>
+        static Player AddPlayer(Guid roomId, string nickname, string status, bool firstInTheCollection = false)
+        {
+            var id = Guid.NewGuid().ToString();
+            var player = new Player { Id = Guid.Parse(firstInTheCollection ? "00000000" + id.Substring(8) : id), Nickname = nickname, Avatar = nickname + ".png", PlayerRole = "Joiner", PlayerStatus = status };
+            Players.AddOrUpdatePlayerInRoomAsync(roomId, player).Wait();
+            return player;
+        }
+    }
+}
