@@ -298,6 +298,11 @@ namespace Elmezo.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
+            // Coming back from the QR code or the edit page calls this again: listen once.
+            DisposeListener(_playersSubscriber);
+            DisposeListener(_playersRemovedSubscriber);
+            DisposeListener(_currentRoomSubscriber);
+
             //Subscribe to players being updated
             _playersSubscriber = Plugin.CloudFirestore.CrossCloudFirestore.Current
                     .Instance
