@@ -12,6 +12,8 @@ using Elmezo.Views;
 using Firebase.Database;
 using Firebase.Database.Query;
 using Plugin.CloudFirestore;
+using Plugin.CloudFirestore.Reactive;
+using System.Reactive.Linq;
 using Plugin.FirebaseAuth;
 using Prism.Navigation;
 using Xamarin.Forms;
@@ -184,6 +186,75 @@ namespace Elmezo.Tests
             Assert.Equal(2, Chats.GetAllChatsByRoundId(host.Id.ToString()).Result.Count);
         }
 
+        [Fact]
+        public void HostStartsTheGameOnceEveryoneIsReady()
+        {
+            var host = SignIn("Sam");
+            var lobby = CreateRoom();
+            var ann = AddPlayer(host.Id, "Ann", "NotReady");
+            HeadlessPlatform.WaitUntil(() => lobby.Players.Any(p => p.Id == ann.Id), what: "Ann in the list");
+            TestApp.Run(lobby.StartGameCommand);
+            Assert.Equal("InLobby", Rooms.GetRoomById(host.Id.ToString()).Result.Status);
+
+            Players.UpdatePlayerStatusInRoomAsync(host.Id, ann, PlayerStatus.Ready).Wait();
+            HeadlessPlatform.WaitUntil(() => lobby.IsGameReadyToStart, what: "everyone ready");
+            var statuses = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            using (CrossCloudFirestore.Current.Instance.Collection("CompetitionRooms").Document(host.Id.ToString())
+                .AsObservable().Subscribe(room => statuses.Enqueue(room.ToObject<Room>().Status)))
+            {
+                var opened = EnterTheGame(() => TestApp.Run(lobby.StartGameCommand));
+                var room = Rooms.GetRoomById(host.Id.ToString()).Result;
+                var round = new RoundRepository().GetRoundById(room.CurrentActiveRound).Result;
+                Assert.Equal((room.CurrentActiveRound, (object)host.Id), (opened["CurrentRoundId"], opened["CurrentRoomId"]));
+                Assert.Equal(new[] { "InLobby", "Loading", "Playing" }, statuses.Distinct());
+                Assert.Equal(1f, room.LoadingPercentage);
+                Assert.Equal(("333", 5, host.Id), (round.EventNameCode, round.NumberOfSolves, round.RoomId));
+                Assert.Equal(new[] { 1, 2, 3, 4, 5 }, round.Scrambles.Select(a => a.AttemptNumber));
+                Assert.All(round.Scrambles, a => Assert.Matches("^[RLUDFB]['2]?( [RLUDFB]['2]?)+$", a.Scramble));
+            }
+        }
+
+        [Fact]
+        public void AJoinerShowsTheLoadingAndFollowsTheHostIntoTheGame()
+        {
+            var room = HostElsewhere();
+            SignIn("Jo");
+            var lobby = JoinRoom(room.Id);
+            room.Status = "Loading";
+            Rooms.AddOrUpdateRoom(room).Wait();
+            HeadlessPlatform.WaitUntil(() => lobby.IsLoadingPageVisible, what: "the loading overlay");
+
+            var round = new SolveAttemptRound { Id = Guid.NewGuid(), RoomId = room.Id, EventNameCode = "222", NumberOfSolves = 3 };
+            new RoundRepository().AddOrUpdateRound(round).Wait();
+            room.Status = "Playing";
+            room.CurrentActiveRound = round.Id.ToString();
+            var opened = EnterTheGame(() => Rooms.AddOrUpdateRoom(room).Wait());
+            Assert.Equal((round.Id.ToString(), (object)room.Id), (opened["CurrentRoundId"], opened["CurrentRoomId"]));
+        }
+
+        [Fact]
+        public void QrCodeAndEditButtonsOpenTheRoomPages()
+        {
+            var host = SignIn("Quinn");
+            var lobby = CreateRoom();
+            TestApp.Run(lobby.ViewRoomQRCodeCommand);
+            var qr = Vm<RoomQRCodePopUpPage, RoomQRCodePopUpPageViewModel>();
+            TestApp.On(() => Assert.Contains($"<RoomId>{host.Id}</RoomId>", qr.QRCodeValue));
+            TestApp.On(() => ((Rg.Plugins.Popup.Pages.PopupPage)TestApp.CurrentPage).TapBackground());
+            TestApp.WaitForPage<LobbyPage>();
+
+            TestApp.Run(lobby.EditRoomDetailsCommand);
+            var edit = Vm<CreateRoomPage, CreateRoomPageViewModel>();
+            HeadlessPlatform.WaitUntil(() => edit.IsForEditing && edit.CurrentRoom.Id == host.Id, what: "the room to edit");
+            TestApp.On(() => edit.CurrentRoom.RoomName = "Renamed");
+            TestApp.Run(edit.CreateRoomCommand);
+            TestApp.WaitForPage<LobbyPage>();
+            Assert.Equal("Renamed", Rooms.GetRoomById(host.Id.ToString()).Result.RoomName);
+
+            // Back in the lobby it still listens once: the game opens once.
+            EnterTheGame(() => TestApp.Run(lobby.StartGameCommand));
+        }
+
         // ---- helpers ----
 
         /// <summary>Boots the app, signs up a verified account with its user record, and signs in on LoginPage.</summary>
@@ -246,6 +317,39 @@ namespace Elmezo.Tests
             Rooms.AddOrUpdateRoom(room).Wait();
             Players.AddOrUpdatePlayerInRoomAsync(room.Id, new Player { Id = room.Id, Nickname = "Hana", Avatar = "Hana.png", PlayerRole = "Host", PlayerStatus = "Ready" }).Wait();
             return room;
+        }
+
+        /// <summary>
+        /// Runs start with a plain page registered as the competition room (the next issue's page), and gives the
+        /// parameters that page was opened with.
+        /// </summary>
+        static INavigationParameters EnterTheGame(Action start)
+        {
+            const string name = "CompetitionRoomTabbedPage";
+            var registered = HeadlessPlatform.Invoke(() => PageNavigationService.Pages.TryGetValue(name, out var type) ? type : null);
+            TestApp.On(() => PageNavigationService.Pages[name] = typeof(GamePage));
+            try
+            {
+                GamePage.Opened = 0;
+                start();
+                var page = TestApp.WaitForPage<GamePage>();
+                Thread.Sleep(300);
+                Assert.Equal(1, GamePage.Opened);
+                return HeadlessPlatform.Invoke(() => ((GamePage)page).Parameters);
+            }
+            finally
+            {
+                TestApp.On(() => { if (registered == null) PageNavigationService.Pages.Remove(name); else PageNavigationService.Pages[name] = registered; });
+            }
+        }
+
+        class GamePage : ContentPage, INavigationAware
+        {
+            public static int Opened;
+            public INavigationParameters Parameters;
+            public GamePage() => BindingContext = this;
+            public void OnNavigatedTo(INavigationParameters parameters) { Parameters = parameters; Opened++; }
+            public void OnNavigatedFrom(INavigationParameters parameters) { }
         }
 
         static System.Collections.Generic.IEnumerable<Player> InRoom(Guid roomId) => Players.GetAllPlayersInRoomAsync(roomId.ToString()).Result;
