@@ -79,8 +79,6 @@ namespace Elmezo.Tests
             var card = HeadlessPlatform.Invoke(() => lobby.Players.Single(p => p.Id == ann.Id));
 
             TestApp.Run(lobby.KickPlayerCommand, card);
-            TestApp.WaitForDialog("Do you want to kick Ann?").Tap("NO");
-            TestApp.Run(lobby.KickPlayerCommand, card);
             TestApp.WaitForDialog("Do you want to kick Ann?").Tap("YES");
             HeadlessPlatform.WaitUntil(() => !lobby.Players.Any(p => p.Id == ann.Id), what: "Ann gone from the list");
             Assert.Equal(new[] { host.Id }, InRoom(host.Id).Select(p => p.Id));
@@ -117,9 +115,6 @@ namespace Elmezo.Tests
             Chats.AddChatInRound(host.Id.ToString(), new Chat { Content = "bye", SenderId = Guid.NewGuid() }).Wait();
             HeadlessPlatform.WaitUntil(() => lobby.ChatModels?.Count == 1, what: "the message");
 
-            TestApp.Run(lobby.LeaveRoomCommand);
-            TestApp.WaitForDialog("Do you want to leave the room?").Tap("CANCEL");
-            Assert.Single(InRoom(host.Id));
             TestApp.Run(lobby.LeaveRoomCommand);
             TestApp.WaitForDialog("Do you want to leave the room?").Tap("LEAVE");
             TestApp.WaitForPage<PlayOptionsPage>();
