@@ -298,6 +298,11 @@ namespace Elmezo.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
+            // Coming back from the QR code or the edit page calls this again: listen once.
+            DisposeListener(_playersSubscriber);
+            DisposeListener(_playersRemovedSubscriber);
+            DisposeListener(_currentRoomSubscriber);
+
             //Subscribe to players being updated
             _playersSubscriber = Plugin.CloudFirestore.CrossCloudFirestore.Current
                     .Instance
@@ -657,7 +662,7 @@ namespace Elmezo.ViewModels
                         // Sender names come from the current Players list. A sender who is not in
                         // the list, or messages that load before the first players snapshot, get
                         // an empty name and the placeholder avatar.
-                        var player = Players.FirstOrDefault(p => p.Id == chatObj.SenderId);
+                        var player = Players?.FirstOrDefault(p => p.Id == chatObj.SenderId);
                         ChatModels.Add(new ChatModel
                         {
                             Chat = obs.Object,

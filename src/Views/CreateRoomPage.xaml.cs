@@ -1,9 +1,7 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CreateRoomPage : ContentPage
     {
         public CreateRoomPage()
