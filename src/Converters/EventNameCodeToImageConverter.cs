@@ -11,8 +11,8 @@ namespace Elmezo.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value throws here, because ToString is called on it without a null check.
-            switch (value.ToString())
+            // A null value (a new room has no event yet) falls to the default case.
+            switch (value?.ToString())
             {
                 case "222":
                     return "two.svg";
