@@ -188,6 +188,7 @@ namespace Elmezo.ViewModels
                 CurrentRoom = parameters["CurrentRoom"] as Room;
 
                 IsForEditing = true;
+                SelectedEvent = new EventModel { EventNameCode = CurrentRoom.EventNameCode, IsEnabled = true };
 
                 foreach (var player in NumberOfPlayersModels)
                 {
