@@ -68,7 +68,7 @@ namespace Elmezo
             containerRegistry.RegisterForNavigation<InitializeScannerPage>();
             containerRegistry.RegisterForNavigation<ScannerPage>();
             containerRegistry.RegisterForNavigation<LobbyPage>();
-            //TODO containerRegistry.RegisterForNavigation<CompetitionRoomTabbedPage>();
+            containerRegistry.RegisterForNavigation<CompetitionRoomTabbedPage>();
             containerRegistry.RegisterForNavigation<ResultsPage>();
             //TODO containerRegistry.RegisterForNavigation<ScoreSheetResultPage>();
             containerRegistry.RegisterForNavigation<TemplatePage>();

@@ -980,6 +980,8 @@ namespace Elmezo.ViewModels
             Device.BeginInvokeOnMainThread(() =>
             {
                 _stopwatch.Stop();
+                // The raw time is the stopped time; the loop may not have caught up with it.
+                ElapsedTime = _stopwatch.Elapsed;
                 _isTimerAlreadyStopped = true;
                 _isTimerEnabled = false;
                 TimerTextColor = Color.FromHex("#444655");

@@ -1,8 +1,13 @@
+using Elmezo.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views {
     public partial class MainView : ContentView {
+        // Named parts of the timer screen, set by InitializeComponent (MainView.2.xaml.cs).
+        private StackLayout manualInputView;
+        private CustomEntryWithValidation manualTimeInputEntry;
+
         public MainView() {
             InitializeComponent();
             manualInputView.PropertyChanged += ManualInputView_PropertyChanged;

@@ -10,8 +10,15 @@ using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views
 {
+    using DataTemplate = Xamarin.Forms.DataTemplate;
+
     public partial class ScoreSheetView : ContentView
     {
+        /// <summary>
+        /// The players strip's item template (ScoreSheetView.xaml): one LoadPlayerTemplate cell per player.
+        /// </summary>
+        public DataTemplate PlayerTemplate => new DataTemplate(LoadPlayerTemplate);
+
         /// <summary>
         /// Builds one player cell bound to a player item: kick button and host crown share row 0,
         /// avatar with status animation in row 1, nickname in row 2 and status text in row 3.

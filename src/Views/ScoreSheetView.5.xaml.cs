@@ -3,27 +3,20 @@ using Xamarin.Forms;
 
 namespace Elmezo.Views
 {
+    using DataTemplate = Xamarin.Forms.DataTemplate;
+
     public partial class ScoreSheetView : ContentView
     {
-        public ScoreSheetView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Each property read builds a new DataTemplate.
         /// </summary>
-        internal DataTemplate SolveFiveHeaderTemplate => CreateHeaderTemplate("5");
+        public DataTemplate SolveFiveHeaderTemplate => CreateHeaderTemplate("5");
 
-        internal DataTemplate BestHeaderTemplate => CreateHeaderTemplate("Best");
+        public DataTemplate BestHeaderTemplate => CreateHeaderTemplate("Best");
 
-        internal DataTemplate WorstHeaderTemplate => CreateHeaderTemplate("Worst");
+        public DataTemplate WorstHeaderTemplate => CreateHeaderTemplate("Worst");
 
-        internal DataTemplate AverageHeaderTemplate => CreateHeaderTemplate("Ave");
-
-        internal DataTemplate PlayerHeaderTemplate => CreateHeaderTemplate("Player");
-
-        internal DataTemplate SolveOneHeaderTemplate => CreateHeaderTemplate("1");
+        public DataTemplate AverageHeaderTemplate => CreateHeaderTemplate("Ave");
 
         private DataTemplate CreateHeaderTemplate(string text)
         {

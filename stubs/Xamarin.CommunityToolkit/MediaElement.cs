@@ -17,7 +17,7 @@ namespace Xamarin.CommunityToolkit.Core
 
 namespace Xamarin.CommunityToolkit.UI.Views
 {
-    public enum MediaElementState { Closed, Playing }
+    public enum MediaElementState { Closed, Playing, Stopped }
 
     public class MediaElement : View
     {
@@ -36,6 +36,11 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public bool ShowsPlaybackControls { get => (bool)GetValue(ShowsPlaybackControlsProperty); set => SetValue(ShowsPlaybackControlsProperty, value); }
         public MediaElementState CurrentState => (MediaElementState)GetValue(CurrentStateProperty);
 
-        public void Play() => SetValue(CurrentStatePropertyKey, MediaElementState.Playing);
+        /// <summary>Plays a sound of no length: Playing now, Stopped at its end, on the next turn of the main loop.</summary>
+        public void Play()
+        {
+            SetValue(CurrentStatePropertyKey, MediaElementState.Playing);
+            Device.BeginInvokeOnMainThread(() => SetValue(CurrentStatePropertyKey, MediaElementState.Stopped));
+        }
     }
 }
