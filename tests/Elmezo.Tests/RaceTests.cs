@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using Elmezo.CustomControls;
 using Elmezo.Entity;
 using Elmezo.Helpers;
@@ -15,8 +16,10 @@ using Prism;
 using Prism.Behaviors;
 using Prism.Ioc;
 using Prism.Navigation;
+using Rg.Plugins.Popup.Services;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
 using Xunit;
@@ -31,29 +34,21 @@ namespace Elmezo.Tests
     {
         public RaceTests() => SynchronizationContext.SetSynchronizationContext(null);
 
-        // ---- the jobs ----
+        private static readonly PlayerRepository PlayerRepo = new PlayerRepository();
+        private static readonly PlayerAttemptRepository AttemptRepo = new PlayerAttemptRepository();
+        private static readonly RoundRepository RoundRepo = new RoundRepository();
+        private static readonly ChatRepository ChatRepo = new ChatRepository();
 
         [Fact]
         public void TimerScreenRunsTheRaceToItsEnd()
         {
             var r = Start(3, true, "Bea");
             Assert.Equal((r.Round.Scrambles[0].Scramble, true, 1), Get(() => (r.Vm.Scramble, r.Vm.IsScrambleCoverVisible, r.Beeps)));
-            Do(() => new ChatRepository().AddChatInRound(r.Round.Id.ToString(), new Chat { SenderId = r.Others[0].Id, Content = "gl" }));
+            Do(() => ChatRepo.AddChatInRound(r.Round.Id.ToString(), new Chat { SenderId = r.Others[0].Id, Content = "gl" }));
 
-            Tap(r, "Tap to see scramble");
-            Until(() => MyStatus(r) == "Scrambling" && !r.Vm.IsScrambleCoverVisible, "scrambling");
-            var start = StartButton(r);
-            TestApp.On(start.SendPressed);
-            Until(() => r.Vm.TimerTextColor == Color.Green, "armed");
-            TestApp.On(start.SendReleased);
-            Until(() => MyStatus(r) == "Solving" && r.Vm.IsPlayerSolving, "solving");
-            var first = Get(() => r.Vm.TimerText);
-            Until(() => r.Vm.TimerText != first, "the time counting up");
-            TestApp.On(() => Find<Button>(r.Page).Single(b => Shown(b) && Has(b, "Clicked")).SendClicked());
-            Until(() => r.Vm.IsSubmitScoreButtonVisible, "submit");
+            Time(r, () => { var first = Get(() => r.Vm.TimerText); Until(() => r.Vm.TimerText != first, "the time counting up"); });
             var time = Get(() => r.Vm.TimerText);
-            Assert.Equal(Get(() => r.Vm.ElapsedTime).ConvertToString(), time);
-            Tap(r, "Submit");
+            Tap(r.Page, "Submit");
             Until(() => MyStatus(r) == "Done", "done");
             var attempt = Attempts(r).Single();
             Assert.Equal((time, 1, r.Round.Scrambles[0].Id), (attempt.Result, attempt.AttemptNumber, attempt.SolveAttemptRoundId));
@@ -72,27 +67,279 @@ namespace Elmezo.Tests
             // One second apart; the 0 the handler sets just before "View Results" is never drawn.
             Assert.Equal(new[] { "4", "3", "2", "1" }, r.ButtonTexts.Take(4));
             Assert.Equal("View Results", r.ButtonTexts.Last());
-            Assert.Empty(Do(() => new ChatRepository().GetAllChatsByRoundId(r.Round.Id.ToString())));
+            Assert.Empty(Do(() => ChatRepo.GetAllChatsByRoundId(r.Round.Id.ToString())));
         }
 
-        // ---- the race, as a user and as the other clients ----
+        [Fact]
+        public void ScoreSheetShowsTheLiveTableKicksAndOpensAnAttempt()
+        {
+            var r = Start(5, true, "Bea", "Cid");
+            var sheet = Get(() => Find<ScoreSheetView>(r.Page).Single());
+            var grid = Get(() => Find<SfDataGrid>(sheet).Single(Shown));
+            Assert.Equal("Player 1 2 3 4 5 Best Worst Ave", Cells(grid, 0, 9));
+            OtherSolves(r, r.Others[0], "12.34");
+            var row = RowOf(r, "Bea");
+            Until(() => grid.GetCellText(row, 1) == "12.34", "Bea's time in the table");
+            Assert.Equal("Bea 12.34 12.34 12.34 DNF", Get(() => string.Join(" ", new[] { 0, 1, 6, 7, 8 }.Select(c => grid.GetCellText(row, c)))));
+
+            TestApp.On(() => grid.TapCell(row, 1));
+            var popup = TestApp.WaitForPage<ScrambleAttemptPopUpPage>();
+            var attempt = Get(() => (ScrambleAttemptPopUpPageViewModel)popup.BindingContext);
+            Assert.Equal((1, "12.34", r.Round.Scrambles[0].Scramble), Get(() => (attempt.AttemptNumber, attempt.ResultTimeSpan.ConvertToString(), attempt.Scramble)));
+            Tap(popup, "3D");
+            Until(() => attempt.Is3DSelected, "the 3D view");
+            Tap(popup, Glyph("fa-share-alt"));
+            Until(() => DeviceLog.Entries.Any(e => e.Contains("Player: Bea") && e.Contains("12.34") && e.Contains(attempt.Scramble)), "the shared attempt");
+            TestApp.On(popup.TapBackground);
+
+            var cells = Get(() => Find<StackLayout>(sheet).First(l => BindableLayout.GetItemsSource(l) != null).Children.Cast<Grid>().ToDictionary(c => ((Player)c.BindingContext).Nickname));
+            Assert.Equal((false, true, true), Get(() => (cells[r.Me.Nickname].Children[0].IsVisible, cells["Bea"].Children[0].IsVisible, cells["Cid"].Children[0].IsVisible)));
+            Tap(cells["Bea"], Glyph("fa-times"));
+            TestApp.WaitForDialog("Do you want to kick Bea?").Tap("YES");
+            Until(() => r.Vm.Players.Count == 2 && Do(() => PlayerRepo.GetAllPlayersInRoomAsync(r.Room.Id.ToString())).Count() == 2, "the kick");
+        }
+
+        [Fact]
+        public void ScramblePreviewDrawsTheScrambleIn2DAnd3D()
+        {
+            var r = Start(1, true, "Bea");
+            Tap(r.Page, "Tap to see scramble");
+            Until(() => r.Vm.IsScrambleStateVisible, "the scramble state");
+            TestApp.On(() =>
+            {
+                var preview = (Grid)Find<PuzzleStateView>(Find<MainView>(r.Page).Single()).Single().Parent;
+                var tap = (TapGestureRecognizer)preview.Children.Single(v => v.GestureRecognizers.Count > 0).GestureRecognizers[0];
+                tap.Command.Execute(tap.CommandParameter);
+            });
+            var popup = TestApp.WaitForPage<ScrambleStatePopUpPage>();
+            var web = Get(() => Find<WebView>(popup).Single());
+            var scripts = new List<string>();
+            TestApp.On(() => web.EvalRequested += (s, e) => scripts.Add(e.Script));
+            Assert.Equal("file:///android_asset/CubePuzzleState.html", Get(() => ((UrlWebViewSource)web.Source).Url));
+            var scramble = r.Round.Scrambles[0].Scramble;
+            Tap(popup, "3D");
+            Until(() => scripts.LastOrDefault() == $"drawScram(\"{scramble}\",\"cube\",\"3\", \"250 \")", "the 3D drawing");
+            Tap(popup, "2D");
+            Until(() => scripts.LastOrDefault() == $"drawScram(\"{scramble}\",\"cube-net\",\"3\", \"250 \")", "the 2D drawing");
+            TestApp.On(popup.TapBackground);
+            TestApp.WaitForPage<CompetitionRoomTabbedPage>();
+        }
+
+        [Fact]
+        public void ChatTabSendsAndShowsMessagesUnderTheRound()
+        {
+            var r = Start(1, false, "Hal");
+            TestApp.On(() => Find<TabView>(r.Page).Single().SelectedIndex = 2);
+            Assert.Equal(2, Get(() => r.Vm.SelectedTabIndex));
+            var chat = Get(() => Find<ChatView>(r.Page).Single());
+            TestApp.On(() => Find<CustomEntryWithValidation>(chat).Single().Entry.Text = "hello");
+            Tap(chat, Glyph("fa-paper-plane"));
+            Until(() => r.Vm.ChatModels?.Count == 1 && r.Vm.ChatEntryPlaceholder == "Send a message in 4" && r.Vm.Message == "", "my message and the pause");
+            Do(() => ChatRepo.AddChatInRound(r.Round.Id.ToString(), new Chat { SenderId = r.Others[0].Id, Content = "hi", ParentInboxId = r.Round.Id.ToString() }));
+            Until(() => r.Vm.ChatModels.Count == 2, "Hal's message");
+            Assert.Equal(new[] { (r.Me.Nickname, "hello"), ("Hal", "hi") }, Get(() => r.Vm.ChatModels.Select(c => (c.Username, c.Chat.Content)).ToArray()));
+            Assert.Equal(r.Round.Id.ToString(), Do(() => ChatRepo.GetAllChatsByRoundId(r.Round.Id.ToString()))[0].ParentInboxId);
+            Until(() => r.Vm.IsSendEnabled && r.Vm.ChatEntryPlaceholder == "Type message...", "sending again");
+        }
+
+        [Fact]
+        public void LeavingOrKickedDuringAMatch()
+        {
+            var r = Start(3, false, "Hal", "Bea");
+            var shown = UserDialogs.Shown.Count;
+            Tap(NavigationPage.GetTitleView(r.Page), Glyph("fa-sign-out"));
+            TestApp.WaitForDialog("Do you want to leave the room?").Tap("LEAVE");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Assert.Equal(new[] { "Bea", "Hal" }, Do(() => PlayerRepo.GetAllPlayersInRoomAsync(r.Room.Id.ToString())).Select(p => p.Nickname).OrderBy(n => n));
+            Assert.Single(UserDialogs.Shown.Skip(shown));
+
+            r = Start(3, false, "Hal", "Bea");
+            Do(() => PlayerRepo.DeletePlayerInRoomAsync(r.Room.Id, r.Others[0].Id));
+            TestApp.WaitForDialog("Host decided to end the game.");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Until(() => Mine(r) == null, "my player deleted");
+
+            r = Start(3, true);
+            Tap(NavigationPage.GetTitleView(r.Page), Glyph("fa-sign-out"));
+            TestApp.WaitForDialog("Do you want to leave the room?").Tap("LEAVE");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Assert.Null(Do(() => RoundRepo.GetRoundById(r.Round.Id.ToString())));
+
+            r = Start(1, false, "Hal");
+            Do(() => PlayerRepo.DeletePlayerInRoomAsync(r.Room.Id, r.Me.Id));
+            TestApp.WaitForDialog("You have been kicked by the host.");
+            TestApp.WaitForPage<PlayOptionsPage>();
+        }
+
+        [Fact]
+        public void TimerSettingsFromTheMatchApplyOnReturnWithManualInput()
+        {
+            var r = Start(2, true, "Bea");
+            try
+            {
+                Tap(NavigationPage.GetTitleView(r.Page), Glyph("fa-cog"));
+                var settings = TestApp.WaitForPage<TimerSettingsPage>();
+                TestApp.On(() => { var s = Find<Switch>(settings).ToList(); s[0].IsToggled = s[1].IsToggled = false; s[2].IsToggled = true; });
+                TestApp.Run(Get(() => (TimerSettingsPageViewModel)settings.BindingContext).GoBackCommand);
+                TestApp.WaitForPage<CompetitionRoomTabbedPage>();
+                Until(() => r.Vm.IsManualTimeInputSettingEnabled, "the settings read again");
+
+                Tap(r.Page, "Tap to see scramble");
+                var start = StartButton(r);
+                TestApp.On(start.SendPressed);
+                TestApp.On(start.SendReleased);
+                Until(() => r.Vm.IsPlayerSolving && r.Vm.TimerText == "Solve", "solving without the time shown");
+                Stop(r);
+                Tap(r.Page, "Submit");
+                Until(() => Attempts(r).Count == 1, "the first result");
+                OtherSolves(r, r.Others[0], "20.00");
+
+                Until(() => r.Vm.IsScrambleCoverVisible, "the second scramble");
+                Tap(r.Page, "Tap to see scramble");
+                Until(() => r.Vm.IsScrambleStateVisible, "the scramble state");
+                Tap(r.Page, "ADD TIME");
+                var entry = Get(() => Find<CustomEntryWithValidation>(Find<MainView>(r.Page).Single()).Single());
+                Until(() => r.Vm.IsManualTimeInputVisible && r.Vm.IsSubmitManualTimeInputError, "the time input");
+                TestApp.On(() => entry.Entry.Text = "6000");
+                Until(() => r.Vm.TimeEntered == "60.00" && r.Vm.IsSubmitManualTimeInputError, "seconds refused");
+                TestApp.On(() => entry.Entry.Text = "1234");
+                Until(() => r.Vm.TimeEntered == "12.34" && !r.Vm.IsSubmitManualTimeInputError, "a valid time");
+                Tap(r.Page, "DNF");
+                Until(() => r.Vm.TimeEntered == "DNF", "DNF entered");
+                Tap(r.Page, "SUBMIT");
+                Until(() => Attempts(r).Count == 2, "the manual result");
+                Assert.Equal("DNF", Attempts(r).Single(a => a.AttemptNumber == 2).Result);
+                Assert.Equal(("DNF", false), Get(() => (r.Vm.TimerText, r.Vm.IsManualTimeInputVisible)));
+            }
+            finally
+            {
+                TestApp.On(() => { Preferences.Set("IsHoldToStart", true); Preferences.Set("IsTimerDisplayed", true); Preferences.Set("IsManualTimeInput", false); });
+            }
+        }
+
+        [Fact]
+        public void ViewResultsOpensTheResultsPageOnceEnabledAndNoKickAfterTheEnd()
+        {
+            var r = Start(1, true, "Bea");
+            Solve(r);
+            OtherSolves(r, r.Others[0], "20.00");
+            Until(() => r.Vm.IsEndOfMatch, "the end of the match");
+            var shown = UserDialogs.Shown.Count;
+            Tap(Get(() => Find<Grid>(r.Page).First(c => c.BindingContext is Player p && p.Nickname == "Bea")), Glyph("fa-times"));
+            Assert.Equal(shown, UserDialogs.Shown.Count); // no kick once the match has ended
+            var results = Get(() => Find<Button>(r.Page).Single(b => Shown(b) && b.Text == r.Vm.ResultsButtonText));
+            TestApp.On(results.SendClicked);
+            Until(() => r.Vm.ResultsButtonText == "View Results", "View Results");
+            Assert.IsType<NavPage>(Get(() => Application.Current.MainPage));
+            TestApp.On(results.SendClicked);
+            Until(() => Application.Current.MainPage is ResultsPage, "the results page");
+            var vm = Get(() => (ResultsPageViewModel)Application.Current.MainPage.BindingContext);
+            Assert.Equal(("333", false), Get(() => (vm.CurrentEventNameCode, vm.IsAverageOf5)));
+            Assert.Equal(new[] { "Bea", r.Me.Nickname }, Get(() => new[] { vm.GoldPlayer.PlayerName, vm.SilverPlayer.PlayerName }.OrderBy(n => n != "Bea")));
+        }
+
+        // The rules the jobs rest on.
+
+        [Fact]
+        public void HoldPastHalfASecondArmsTheTimerAndAShorterHoldDoesNot()
+        {
+            var r = Start(1, true, "Bea");
+            Tap(r.Page, "Tap to see scramble");
+            Until(() => r.Vm.IsStartButtonVisible, "scrambling");
+            var start = StartButton(r);
+            TestApp.On(start.SendPressed);
+            Until(() => r.Vm.TimerTextColor == Color.Orange, "orange");
+            TestApp.On(start.SendReleased);
+            Thread.Sleep(700);
+            Assert.Equal((false, "0.00", "Scrambling"), (Get(() => r.Vm.IsPlayerSolving), Get(() => r.Vm.TimerText), MyStatus(r)));
+            var held = System.Diagnostics.Stopwatch.StartNew();
+            TestApp.On(start.SendPressed);
+            Until(() => r.Vm.TimerTextColor == Color.Green, "green");
+            Assert.InRange(held.ElapsedMilliseconds, 500, 5000);
+            TestApp.On(start.SendReleased);
+            Until(() => r.Vm.IsPlayerSolving, "solving");
+        }
+
+        [Fact]
+        public void PenaltiesAreWorkedOutFromTheRawTime()
+        {
+            var r = Start(1, true, "Bea");
+            Time(r);
+            var raw = Get(() => r.Vm.ElapsedTime);
+            var plusTwo = (raw + TimeSpan.FromSeconds(2)).ConvertToString();
+            Assert.Equal(raw.ConvertToString(), Get(() => r.Vm.TimerText));
+            foreach (var (button, shows) in new[] { ("+2", plusTwo), (Glyph("fa-undo"), raw.ConvertToString()), ("DNF", "DNF"), (Glyph("fa-undo"), raw.ConvertToString()), ("+2", plusTwo) })
+            {
+                Tap(r.Page, button);
+                Until(() => r.Vm.TimerText == shows, shows);
+            }
+            Tap(r.Page, "Submit");
+            Until(() => Attempts(r).Count == 1, "the attempt");
+            Assert.Equal(plusTwo, Attempts(r)[0].Result);
+        }
+
+        [Fact]
+        public void NextScrambleWaitsForEveryPlayerDoneOnItAndTheLastEndsTheMatch()
+        {
+            var r = Start(2, true, "Bea", "Cid");
+            Solve(r);
+            OtherSolves(r, r.Others[0], "20.00");
+            var cid = r.Others[1];
+            cid.PlayerStatus = "Done";
+            cid.LastScrambleSolvedId = Guid.NewGuid();
+            Do(() => PlayerRepo.AddOrUpdatePlayerInRoomAsync(r.Room.Id, cid));
+            Until(() => r.Vm.Players.All(p => p.PlayerStatus == "Done"), "everyone Done, Cid on another scramble");
+            Assert.Equal(("Waiting for other players to finish...", 1), Get(() => (r.Vm.Scramble, r.Vm.CurrentRound.CurrentActiveAttemptNumber)));
+            Do(() => PlayerRepo.DeletePlayerInRoomAsync(r.Room.Id, cid.Id));
+            Until(() => r.Vm.Scramble == r.Round.Scrambles[1].Scramble && r.Vm.CurrentRound.CurrentActiveAttemptNumber == 2, "the second scramble once Cid left");
+
+            Solve(r);
+            Until(() => r.Vm.Players.Single(p => p.Id == r.Me.Id).LastScrambleSolvedId == r.Round.Scrambles[1].Id, "my last solve");
+            Assert.False(Get(() => r.Vm.IsEndOfMatch));
+            OtherSolves(r, r.Others[0], "20.00");
+            Until(() => r.Vm.IsEndOfMatch && !r.Vm.IsMainViewEnabled, "the end of the match");
+        }
+
+        [Fact]
+        public void TableIsBuiltFromTheAttemptsWithDnfs()
+        {
+            var r = Start(5, true, "Bea", "Cid");
+            foreach (var (n, result) in new[] { (5, "12.00"), (1, "13.00"), (3, "11.00"), (2, "DNF"), (4, "10.00") })
+                Attempt(r, r.Others[0], n, result);
+            foreach (var (n, result) in new[] { (1, "DNF"), (2, "1:02.50"), (3, "DNF") })
+                Attempt(r, r.Others[1], n, result);
+            var grid = Get(() => Find<SfDataGrid>(r.Page).Single(Shown));
+            Until(() => Cells(grid, RowOf(r, "Bea"), 9) == "Bea 13.00 DNF 11.00 10.00 12.00 10.00 DNF 12.00"
+                && Cells(grid, RowOf(r, "Cid"), 9) == "Cid DNF 1:02.50 DNF   1:02.50 DNF DNF", "the table");
+            Assert.Equal($"{r.Me.Nickname}        DNF", Cells(grid, RowOf(r, r.Me.Nickname), 9));
+        }
+
+        [Fact]
+        public void GridTapsOpenOnlyARecordedAttempt()
+        {
+            var r = Start(3, true, "Bea");
+            Attempt(r, r.Others[0], 1, "10.00");
+            Attempt(r, r.Others[0], 2, "11.00");
+            var grid = Get(() => Find<SfDataGrid>(r.Page).Single(Shown));
+            Assert.Equal("Player 1 2 3 Best Worst Ave", Cells(grid, 0, 7));
+            int bea = RowOf(r, "Bea"), me = RowOf(r, r.Me.Nickname);
+            Until(() => grid.GetCellText(bea, 2) == "11.00", "Bea's times");
+            foreach (var (row, column) in new[] { (0, 1), (bea, 0), (bea, 3), (bea, 4), (bea, 6), (me, 1), (bea, 2) })
+                TestApp.On(() => grid.TapCell(row, column));
+            var popup = TestApp.WaitForPage<ScrambleAttemptPopUpPage>();
+            var attempt = Get(() => (ScrambleAttemptPopUpPageViewModel)popup.BindingContext);
+            Assert.Equal((1, 2, "11.00", r.Round.Scrambles[1].Scramble), Get(() => (PopupNavigation.PopupStack.Count, attempt.AttemptNumber, attempt.ResultTimeSpan.ConvertToString(), attempt.Scramble)));
+        }
 
         private class Race
         {
-            public Room Room;
-            public SolveAttemptRound Round;
-            public Player Me;
-            public List<Player> Others = new List<Player>();
-            public CompetitionRoomTabbedPage Page;
-            public CompetitionRoomTabbedPageViewModel Vm;
-            public int Beeps;
-            public List<string> ButtonTexts = new List<string>();
+            public Room Room; public SolveAttemptRound Round; public Player Me; public List<Player> Others;
+            public CompetitionRoomTabbedPage Page; public CompetitionRoomTabbedPageViewModel Vm;
+            public int Beeps; public List<string> ButtonTexts = new List<string>();
         }
 
-        /// <summary>
-        /// Signs in, then starts a match as LobbyPageViewModel's start game does (the room as Playing, the players, the
-        /// round with its scrambles) and takes this client to the competition room as the lobby does.
-        /// </summary>
+        // Signs in, starts a match as LobbyPageViewModel's start game does (the players, the round with its scrambles,
+        // the room as Playing) and takes this client to the competition room as the lobby does.
         private static Race Start(int solves, bool host, params string[] others)
         {
             var r = new Race();
@@ -103,14 +350,11 @@ namespace Elmezo.Tests
             r.Round = new SolveAttemptRound { Id = Guid.NewGuid(), RoomId = roomId, EventNameCode = "333", NumberOfSolves = solves };
             for (var i = 1; i <= solves; i++)
                 r.Round.Scrambles.Add(new ScrambleAttempt { Id = Guid.NewGuid(), AttemptNumber = i, Scramble = new ScrambleGenerator().GenerateScramble("333") });
-            r.Room = new Room { Id = roomId, RoomName = "Race", EventNameCode = "333", MaxPlayers = 4, NumberOfSolves = solves, Status = "Playing", CurrentActiveRound = r.Round.Id.ToString() };
+            r.Room = new Room { Id = roomId, EventNameCode = "333", MaxPlayers = 4, NumberOfSolves = solves, Status = "Playing", CurrentActiveRound = r.Round.Id.ToString() };
             TestApp.On(() => { r.Me.PlayerRole = host ? "Host" : "Joiner"; r.Me.PlayerStatus = "Ready"; r.Me.CurrentRoomId = roomId; });
             foreach (var player in r.Others.Prepend(r.Me))
-            {
-                player.CurrentRoomId = roomId;
-                Do(() => new PlayerRepository().AddOrUpdatePlayerInRoomAsync(roomId, player));
-            }
-            Do(() => new RoundRepository().AddOrUpdateRound(r.Round));
+                Do(() => PlayerRepo.AddOrUpdatePlayerInRoomAsync(player.CurrentRoomId = roomId, player));
+            Do(() => RoundRepo.AddOrUpdateRound(r.Round));
             Do(() => new RoomRepository().AddOrUpdateRoom(r.Room));
 
             void Hook(Page page)
@@ -133,7 +377,7 @@ namespace Elmezo.Tests
             return r;
         }
 
-        /// <summary>Creates a verified account and its user record, then logs in through LoginPage.</summary>
+        // Creates a verified account and its user record, then logs in through LoginPage.
         private static void SignIn(string nickname)
         {
             var email = $"{Guid.NewGuid():N}@mail.example";
@@ -150,39 +394,56 @@ namespace Elmezo.Tests
             TestApp.WaitForPage<PlayOptionsPage>();
         }
 
-        /// <summary>One solve on the timer screen: reveal, hold past the threshold, release, stop, submit.</summary>
-        private static void Solve(Race r)
+        // Times a solve on the timer screen: reveal, hold past the threshold, release, stop.
+        private static void Time(Race r, Action whileSolving = null)
         {
             Until(() => r.Vm.IsScrambleCoverVisible, "a new scramble");
-            Tap(r, "Tap to see scramble");
-            Until(() => r.Vm.IsStartButtonVisible && !r.Vm.IsScrambleCoverVisible, "scrambling");
+            Tap(r.Page, "Tap to see scramble");
+            Until(() => r.Vm.IsStartButtonVisible && MyStatus(r) == "Scrambling", "scrambling");
             var start = StartButton(r);
             TestApp.On(start.SendPressed);
             Until(() => r.Vm.TimerTextColor == Color.Green, "armed");
             TestApp.On(start.SendReleased);
-            Until(() => r.Vm.IsPlayerSolving, "solving");
+            Until(() => r.Vm.IsPlayerSolving && MyStatus(r) == "Solving", "solving");
+            whileSolving?.Invoke();
+            Stop(r);
+        }
+
+        private static void Stop(Race r)
+        {
             TestApp.On(() => Find<Button>(r.Page).Single(b => Shown(b) && Has(b, "Clicked")).SendClicked());
             Until(() => r.Vm.IsSubmitScoreButtonVisible, "submit");
-            Tap(r, "Submit");
+        }
+
+        private static void Solve(Race r)
+        {
+            Time(r);
+            Tap(r.Page, "Submit");
             Until(() => r.Vm.IsStartButtonVisible && !r.Vm.IsSubmitScoreButtonVisible, "submitted");
         }
 
-        /// <summary>Another client submits a result for the current scramble.</summary>
+        private static void Attempt(Race r, Player p, int number, string result) =>
+            Do(() => AttemptRepo.AddAttemptToRoundAsync(r.Round.Id, new PlayerAttempt { Id = Guid.NewGuid(), PlayerId = p.Id, Result = result, SolveAttemptRoundId = r.Round.Scrambles[number - 1].Id, AttemptNumber = number }));
+
+        // Another client submits a result for the current scramble, as SubmitScore does.
         private static void OtherSolves(Race r, Player p, string result)
         {
-            var (id, number) = Get(() => (r.Vm.CurrentRound.CurrentActiveAttemptId, r.Vm.CurrentRound.CurrentActiveAttemptNumber));
-            Do(() => new PlayerAttemptRepository().AddAttemptToRoundAsync(r.Round.Id, new PlayerAttempt { Id = Guid.NewGuid(), PlayerId = p.Id, Result = result, SolveAttemptRoundId = id, AttemptNumber = number }));
-            p.LastScrambleSolvedId = id;
+            var number = Get(() => r.Vm.CurrentRound.CurrentActiveAttemptNumber);
+            Attempt(r, p, number, result);
+            p.LastScrambleSolvedId = r.Round.Scrambles[number - 1].Id;
             p.PlayerStatus = "Done";
-            Do(() => new PlayerRepository().AddOrUpdatePlayerInRoomAsync(r.Room.Id, p));
+            Do(() => PlayerRepo.AddOrUpdatePlayerInRoomAsync(r.Room.Id, p));
         }
 
-        private static Player Mine(Race r) => Do(() => new PlayerRepository().GetAllPlayersInRoomAsync(r.Room.Id.ToString())).SingleOrDefault(p => p.Id == r.Me.Id);
+        private static string Cells(SfDataGrid grid, int row, int count) => Get(() => string.Join(" ", Enumerable.Range(0, count).Select(c => grid.GetCellText(row, c))));
+
+        // The table's rows follow the players' order; row 0 is the header.
+        private static int RowOf(Race r, string nickname) => Get(() => r.Vm.Players.ToList().FindIndex(p => p.Nickname == nickname)) + 1;
+
+        private static Player Mine(Race r) => Do(() => PlayerRepo.GetAllPlayersInRoomAsync(r.Room.Id.ToString())).SingleOrDefault(p => p.Id == r.Me.Id);
         private static string MyStatus(Race r) => Mine(r)?.PlayerStatus;
         private static List<PlayerAttempt> Attempts(Race r) => Do(() => Plugin.CloudFirestore.CrossCloudFirestore.Current.Instance.Collection("Rounds")
             .Document(r.Round.Id.ToString()).Collection("PlayerAttempts").GetAsync()).ToObjects<PlayerAttempt>().Where(a => a.PlayerId == r.Me.Id).ToList();
-
-        // ---- the page as a user sees it ----
 
         private static IEnumerable<T> Find<T>(Element root) =>
             new[] { root }.OfType<T>().Concat(((IElementController)root).LogicalChildren.SelectMany(Find<T>));
@@ -194,9 +455,17 @@ namespace Elmezo.Tests
 
         private static Button StartButton(Race r) => Get(() => Find<Button>(r.Page).First(b => Shown(b) && Has(b, "Pressed")));
 
-        private static void Tap(Race r, string text) => TestApp.On(() => Find<Button>(r.Page).Single(b => Shown(b) && b.Text == text).SendClicked());
+        // Taps the shown button with this text, or the shown view with a tap gesture around a label with it.
+        private static void Tap(Element root, string text) => TestApp.On(() =>
+        {
+            var button = Find<Button>(root).SingleOrDefault(b => Shown(b) && b.Text == text);
+            if (button != null) { button.SendClicked(); return; }
+            var view = Find<View>(root).First(v => Shown(v) && v.IsEnabled && v.GestureRecognizers.Count > 0 && Find<Label>(v).Any(l => l.Text == text));
+            var tap = (TapGestureRecognizer)view.GestureRecognizers[0];
+            tap.Command.Execute(tap.CommandParameter);
+        });
 
-        // ---- threads ----
+        private static string Glyph(string key) => Get(() => (string)Application.Current.Resources[key]);
 
         private static T Get<T>(Func<T> f) => HeadlessPlatform.Invoke(f);
         private static void Do(Func<Task> f) => f().GetAwaiter().GetResult();
