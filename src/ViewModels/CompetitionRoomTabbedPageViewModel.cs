@@ -582,6 +582,9 @@ namespace Elmezo.ViewModels
             {
                 IsBusy = true;
 
+                // Each match a player starts costs one energy.
+                await DecreaseUserEnergyAsync();
+
                 InitTimer();
                 _isTimerEnabled = false;
 

@@ -89,6 +89,49 @@ namespace Elmezo.Tests
             TestApp.WaitForPage<LowEnergyPopUpPage>();
         }
 
+        /// <summary>Starts a one-player match as the lobby does: the player, the round and the room saved, then the competition room opened.</summary>
+        private static void StartMatch(bool adsEnabled)
+        {
+            var settings = HeadlessPlatform.Invoke(() => Prism.PrismApplicationBase.Current.Container.Resolve<IAppConfigurationService>().AppSettings);
+            var me = HeadlessPlatform.Invoke(() => Prism.PrismApplicationBase.Current.Container.Resolve<ICurrentAppUser>().CurrentPlayer);
+            var round = new SolveAttemptRound { Id = Guid.NewGuid(), RoomId = me.Id, EventNameCode = "333", NumberOfSolves = 3 };
+            round.Scrambles.Add(new ScrambleAttempt { Id = Guid.NewGuid(), AttemptNumber = 1, Scramble = "R U" });
+            HeadlessPlatform.InvokeAsync(async () =>
+            {
+                settings.IsAdvertisementEnabled = adsEnabled;
+                me.PlayerRole = "Host";
+                me.PlayerStatus = "Ready";
+                await new PlayerRepository().AddOrUpdatePlayerInRoomAsync(me.CurrentRoomId = me.Id, me);
+                await new RoundRepository().AddOrUpdateRound(round);
+                await new RoomRepository().AddOrUpdateRoom(new Room { Id = me.Id, EventNameCode = "333", MaxPlayers = 2, NumberOfSolves = 3, Status = "Playing", CurrentActiveRound = round.Id.ToString() });
+                await new PageNavigationService { Page = TestApp.CurrentPage }.NavigateAsync("/NavPage/CompetitionRoomTabbedPage",
+                    new NavigationParameters { { "CurrentRoundId", round.Id.ToString() }, { "CurrentRoomId", me.Id } });
+            });
+            var room = TestApp.ViewModelOf<CompetitionRoomTabbedPage, CompetitionRoomTabbedPageViewModel>();
+            HeadlessPlatform.WaitUntil(() => !room.IsBusy, what: "the competition room");
+        }
+
+        [Fact]
+        public void StartingAMatchSpendsOneEnergy()
+        {
+            var user = SignIn(energy: 5);
+            StartMatch(adsEnabled: true);
+            Assert.Equal(4, StoredEnergy(user));
+            Assert.Equal(4, HeadlessPlatform.Invoke(() => Prism.PrismApplicationBase.Current.Container.Resolve<ICurrentAppUser>().CurrentUser.Energy));
+        }
+
+        [Fact]
+        public void EnergyIsNotSpentBelowZeroNorWithAdsOff()
+        {
+            var empty = SignIn(energy: 0);
+            StartMatch(adsEnabled: true);
+            Assert.Equal(0, StoredEnergy(empty));
+
+            var full = SignIn(energy: 5);
+            StartMatch(adsEnabled: false);
+            Assert.Equal(5, StoredEnergy(full));
+        }
+
         private class CountingInterstitial : IAdInterstitial
         {
             public int Shown;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Elmezo.CustomControls;
@@ -64,7 +65,7 @@ namespace Elmezo.Tests
             var room = Read(() => new RoomRepository().GetRoomById(roomId));
             Assert.Equal(("InLobby", 0f), (room.Status, room.LoadingPercentage));
             Assert.Equal(("Ready", "Ready"), (Status(roomId, me.CurrentPlayer.Id), me.CurrentPlayer.PlayerStatus));
-            Assert.Equal((me.CurrentPlayer.CurrentRoomId, true), (((Room)opened["CurrentRoom"]).Id, opened["IsFromResults"]));
+            Assert.Equal((me.CurrentPlayer.CurrentRoomId, true), (opened.Room.Id, opened.IsFromResults));
         }
 
         [Fact]
@@ -82,7 +83,7 @@ namespace Elmezo.Tests
                 room.Status = "InLobby";
                 HeadlessPlatform.InvokeAsync(() => new RoomRepository().AddOrUpdateRoom(room));
             });
-            Assert.Equal(("InLobby", true), (((Room)opened["CurrentRoom"]).Status, opened["IsFromResults"]));
+            Assert.Equal(("InLobby", true), (opened.Room.Status, opened.IsFromResults));
         }
 
         [Fact]
@@ -308,31 +309,16 @@ namespace Elmezo.Tests
         }
 
         /// <summary>
-        /// Runs the action with a LobbyPage that records what it is opened with (LobbyPage's view is another issue's),
-        /// waits until the app shows it as /NavPage/LobbyPage and gives its parameters.
+        /// Runs the action, waits until the app shows /NavPage/LobbyPage and gives the room and the IsFromResults flag
+        /// its view model was opened with.
         /// </summary>
-        private static INavigationParameters WithLobbyProbe(Action action)
+        private static (Room Room, bool IsFromResults) WithLobbyProbe(Action action)
         {
-            LobbyProbe.Opened = null;
-            PageNavigationService.Pages["LobbyPage"] = typeof(LobbyProbe);
-            try
-            {
-                action();
-                TestApp.WaitForPage<LobbyProbe>();
-                TestApp.On(() => Assert.IsType<NavPage>(Application.Current.MainPage));
-                return LobbyProbe.Opened;
-            }
-            finally
-            {
-                PageNavigationService.Pages["LobbyPage"] = typeof(LobbyPage);
-            }
-        }
-
-        private sealed class LobbyProbe : LobbyPage, IInitialize
-        {
-            public static INavigationParameters Opened;
-            public LobbyProbe() => BindingContext = this;
-            public void Initialize(INavigationParameters parameters) => Opened = parameters;
+            action();
+            var lobby = ViewModelOf<LobbyPage, LobbyPageViewModel>();
+            TestApp.On(() => Assert.IsType<NavPage>(Application.Current.MainPage));
+            return HeadlessPlatform.Invoke(() => (lobby.CurrentRoom,
+                (bool)typeof(LobbyPageViewModel).GetField("_isFromResults", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lobby)));
         }
 
         /// <summary>Waits for the page and gives its view model (TestApp.ViewModelOf waits on the main thread, which throws).</summary>
