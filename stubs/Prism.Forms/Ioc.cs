@@ -1,6 +1,5 @@
 // Stand-in for Prism's container abstraction; the served Unity container does the work (Prism.Unity.Forms).
 using System;
-using System.Collections.Generic;
 
 namespace Prism.Ioc
 {
@@ -14,7 +13,6 @@ namespace Prism.Ioc
     {
         IContainerRegistry Register(Type from, Type to);
         IContainerRegistry RegisterSingleton(Type from, Type to);
-        IContainerRegistry RegisterInstance(Type type, object instance);
     }
 
     public interface IContainerExtension : IContainerProvider, IContainerRegistry
@@ -30,9 +28,6 @@ namespace Prism.Ioc
 
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom =>
             registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
-
-        public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance) =>
-            registry.RegisterInstance(typeof(T), instance);
 
         /// <summary>Makes the page reachable by navigation under its class name, or the given name.</summary>
         public static IContainerRegistry RegisterForNavigation<TView>(this IContainerRegistry registry, string name = null)

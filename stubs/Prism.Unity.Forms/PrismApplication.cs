@@ -32,12 +32,6 @@ namespace Prism.Unity
             return this;
         }
 
-        public IContainerRegistry RegisterInstance(Type type, object instance)
-        {
-            Instance.RegisterInstance(type, instance);
-            return this;
-        }
-
         public object Resolve(Type type) => Instance.Resolve(type);
 
         public object Resolve(Type type, params (Type Type, object Instance)[] parameters) =>
