@@ -190,8 +190,8 @@ namespace Elmezo.Tests
         public void SettingsPageOpensItsPagesReportsAndLogsOut()
         {
             SignIn();
-            TestApp.Run(OpenProfileTab().NavigateToSettingPageCommand);
-            TestApp.WaitForPage<SettingsPage>();
+            OpenProfileTab();
+            Open<SettingsPage>("\uf013");
             Assert.Contains("v" + VersionTracking.CurrentVersion, Texts());
             foreach (var (text, page) in new[] { ("Edit my profile", typeof(EditProfilePage)), ("Timer behavior and appearance", typeof(TimerSettingsPage)),
                 ("Acknowledgements", typeof(AcknowledgementsPage)), ("About and feedback", typeof(AboutPage)) })
