@@ -80,7 +80,7 @@ namespace Elmezo.Tests
             Assert.False(HeadlessPlatform.Invoke(() => sent.IsResendEmailEnabled));
 
             Tap("Back to Login");
-            var login = Vm<LoginPage, LoginPageViewModel>();
+            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
             Assert.Equal(email, HeadlessPlatform.Invoke(() => login.Email));
         }
 
@@ -94,7 +94,7 @@ namespace Elmezo.Tests
 
             Type("Email", $" {email} ");
             Tap("Send Reset Email");
-            var sent = Vm<EmailSentPage, EmailSentPageViewModel>();
+            var sent = TestApp.ViewModelOf<EmailSentPage, EmailSentPageViewModel>();
             Assert.Equal((email, "reset"), HeadlessPlatform.Invoke(() => (sent.Email, sent.Action)));
         }
 
@@ -103,7 +103,7 @@ namespace Elmezo.Tests
         {
             var email = NewPlayer("Logger");
             TestApp.Boot(online: false);
-            var vm = Vm<LoginPage, LoginPageViewModel>();
+            var vm = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
             Assert.Null(HeadlessPlatform.Invoke(() => vm.AppConfiguration.AppSettings));
             TestApp.On(() => Connectivity.NetworkAccess = NetworkAccess.Internet);
             LogIn(email);
@@ -131,7 +131,7 @@ namespace Elmezo.Tests
             var unverified = NewUnverifiedAccount();
             TestApp.Boot();
             LogIn(unverified);
-            var sent = Vm<EmailSentPage, EmailSentPageViewModel>();
+            var sent = TestApp.ViewModelOf<EmailSentPage, EmailSentPageViewModel>();
             Assert.Equal((unverified, "confirmation"), HeadlessPlatform.Invoke(() => (sent.Email, sent.Action)));
             Assert.True(HeadlessPlatform.Invoke(() => CrossFirebaseAuth.Current.Instance.CurrentUser.IsEmailVerified));
 
@@ -164,7 +164,7 @@ namespace Elmezo.Tests
             var popup = TestApp.WaitForPage<AvatarSelectionPopUpPage>();
             TestApp.On(() =>
             {
-                var avatars = Views(popup).OfType<CollectionView>().Single();
+                var avatars = TestApp.Views(popup).OfType<CollectionView>().Single();
                 var cell = (View)avatars.ItemTemplate.CreateContent();
                 cell.BindingContext = ((IList<string>)avatars.ItemsSource)[2];
                 cell.Parent = avatars;
@@ -229,11 +229,11 @@ namespace Elmezo.Tests
             // The field itself says the same when it is left.
             TestApp.On(() =>
             {
-                var field = Views(TestApp.CurrentPage).OfType<CustomEntryWithValidation>().Single();
+                var field = TestApp.Views(TestApp.CurrentPage).OfType<CustomEntryWithValidation>().Single();
                 field.Entry.Text = "ab";
                 field.Entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                 field.Entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-                Assert.Contains("Nickname should be 3-30 characters", Views(field).OfType<Label>().Select(l => l.Text));
+                Assert.Contains("Nickname should be 3-30 characters", TestApp.Views(field).OfType<Label>().Select(l => l.Text));
             });
         }
 
@@ -266,7 +266,7 @@ namespace Elmezo.Tests
                 AtTabs();
                 Tap("It's okay, I understand");
                 TestApp.On(() => { var tabs = (TabbedPage)Application.Current.MainPage; tabs.CurrentPage = tabs.Children[1]; });
-                var profile = Vm<ProfilePage, ProfilePageViewModel>();
+                var profile = TestApp.ViewModelOf<ProfilePage, ProfilePageViewModel>();
                 if (fromSettings)
                 {
                     // No control of the profile page opens the settings page; its view model's command does.
@@ -294,24 +294,16 @@ namespace Elmezo.Tests
         private static User StoredUser(string email) => HeadlessPlatform.Invoke(() =>
             CrossCloudFirestore.Current.Instance.Collection("Users").WhereEqualsTo("Email", email).GetAsync()).Result.ToObjects<User>().Single();
 
-        /// <summary>Waits for the page and gives its view model (TestApp.ViewModelOf waits on the main thread, which throws).</summary>
-        private static TViewModel Vm<TPage, TViewModel>() where TPage : Page
-        {
-            var page = TestApp.WaitForPage<TPage>();
-            return HeadlessPlatform.Invoke(() => (TViewModel)page.BindingContext);
-        }
 
-        private static IEnumerable<Element> Views(Element root) =>
-            new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Views));
 
         /// <summary>Types into the field of the current page with that title or placeholder.</summary>
         private static void Type(string field, string text) => TestApp.On(() =>
-            Views(TestApp.CurrentPage).OfType<CustomEntryWithValidation>().Single(e => e.Title == field || e.Placeholder == field).Entry.Text = text);
+            TestApp.Views(TestApp.CurrentPage).OfType<CustomEntryWithValidation>().Single(e => e.Title == field || e.Placeholder == field).Entry.Text = text);
 
         /// <summary>Taps the button showing the text, else the nearest tappable view around the label showing it.</summary>
         private static void Tap(string text) => TestApp.On(() =>
         {
-            var views = Views(TestApp.CurrentPage).ToList();
+            var views = TestApp.Views(TestApp.CurrentPage).ToList();
             var button = views.OfType<Button>().FirstOrDefault(b => b.Text == text);
             if (button != null)
                 ((IButtonController)button).SendClicked();
@@ -326,7 +318,7 @@ namespace Elmezo.Tests
             ((View)view).GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped((View)view);
         }
 
-        private static void TapAvatar() => TestApp.On(() => TapAround(Views(TestApp.CurrentPage).OfType<CachedImage>().Single()));
+        private static void TapAvatar() => TestApp.On(() => TapAround(TestApp.Views(TestApp.CurrentPage).OfType<CachedImage>().Single()));
 
         /// <summary>Does the action and gives the message of the one alert it shows.</summary>
         private static string NextAlert(Action action)
@@ -360,7 +352,7 @@ namespace Elmezo.Tests
             Type("Password", Pw);
             Type("Repeat Password", Pw);
             Tap("Create my Account");
-            return Vm<EmailSentPage, EmailSentPageViewModel>();
+            return TestApp.ViewModelOf<EmailSentPage, EmailSentPageViewModel>();
         }
 
         /// <summary>From a fresh start, asks for a password reset mail; ends on the e-mail sent page when sent.</summary>
@@ -372,7 +364,7 @@ namespace Elmezo.Tests
             TestApp.WaitForPage<ForgotPasswordPage>();
             Type("Email", email);
             Tap("Send Reset Email");
-            return sent ? Vm<EmailSentPage, EmailSentPageViewModel>() : null;
+            return sent ? TestApp.ViewModelOf<EmailSentPage, EmailSentPageViewModel>() : null;
         }
 
         private static void LogIn(string email, string password = Pw)
@@ -389,7 +381,7 @@ namespace Elmezo.Tests
             SignUp(email);
             Tap("Back to Login");
             LogIn(email);
-            return Vm<CreatePlayerPage, CreatePlayerPageViewModel>();
+            return TestApp.ViewModelOf<CreatePlayerPage, CreatePlayerPageViewModel>();
         }
 
         /// <summary>An account with a player, made through the app's pages.</summary>

@@ -72,7 +72,7 @@ namespace Elmezo.Tests
             Assert.Equal(5, StoredEnergy(user));
             Assert.Equal(5, HeadlessPlatform.Invoke(() => popUp.CurrentAppUser.CurrentUser.Energy));
             Assert.Contains("Energy Refilled", HeadlessPlatform.Invoke(() =>
-                ((ContentPage)TestApp.CurrentPage).Content.LogicalChildren().OfType<Label>().Select(label => label.Text).ToList()));
+                TestApp.Views(TestApp.CurrentPage).OfType<Label>().Select(label => label.Text).ToList()));
 
             TestApp.Run(popUp.ExecuteActionCommand);
             TestApp.WaitForPage<PlayOptionsPage>();
@@ -165,11 +165,5 @@ namespace Elmezo.Tests
                 }
             });
         }
-    }
-
-    internal static class ElementExtensions
-    {
-        public static IEnumerable<Element> LogicalChildren(this Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(LogicalChildren));
     }
 }

@@ -233,13 +233,13 @@ namespace Elmezo.Tests
             var host = SignIn("Quinn");
             var lobby = CreateRoom();
             TestApp.Run(lobby.ViewRoomQRCodeCommand);
-            var qr = Vm<RoomQRCodePopUpPage, RoomQRCodePopUpPageViewModel>();
+            var qr = TestApp.ViewModelOf<RoomQRCodePopUpPage, RoomQRCodePopUpPageViewModel>();
             TestApp.On(() => Assert.Contains($"<RoomId>{host.Id}</RoomId>", qr.QRCodeValue));
             TestApp.On(() => ((Rg.Plugins.Popup.Pages.PopupPage)TestApp.CurrentPage).TapBackground());
             TestApp.WaitForPage<LobbyPage>();
 
             TestApp.Run(lobby.EditRoomDetailsCommand);
-            var edit = Vm<CreateRoomPage, CreateRoomPageViewModel>();
+            var edit = TestApp.ViewModelOf<CreateRoomPage, CreateRoomPageViewModel>();
             HeadlessPlatform.WaitUntil(() => edit.IsForEditing && edit.CurrentRoom.Id == host.Id, what: "the room to edit");
             TestApp.On(() => edit.CurrentRoom.RoomName = "Renamed");
             TestApp.Run(edit.CreateRoomCommand);
@@ -257,7 +257,7 @@ namespace Elmezo.Tests
         {
             SynchronizationContext.SetSynchronizationContext(null);
             TestApp.Boot();
-            var login = Vm<LoginPage, LoginPageViewModel>();
+            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
             var email = $"{Guid.NewGuid():N}@lobby.example";
             var account = CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, "secret").Result.User;
             account.SendEmailVerificationAsync().Wait();
@@ -265,7 +265,7 @@ namespace Elmezo.Tests
             new UserRepository().AddOrUpdateUser(user).Wait();
             TestApp.On(() => { login.Email = email; login.Password = "secret"; });
             TestApp.Run(login.LoginCommand);
-            TestApp.Run(Vm<CarePopUpPage, CarePopUpPageViewModel>().ClosePopUpCommand);
+            TestApp.Run(TestApp.ViewModelOf<CarePopUpPage, CarePopUpPageViewModel>().ClosePopUpCommand);
             TestApp.WaitForPage<PlayOptionsPage>();
             return user;
         }
@@ -273,8 +273,8 @@ namespace Elmezo.Tests
         /// <summary>Creates a room (6 players, average of 5, 3x3) on CreateRoomPage and waits in its lobby.</summary>
         static LobbyPageViewModel CreateRoom()
         {
-            TestApp.Run(Vm<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToCreateRoomPageCommand);
-            var create = Vm<CreateRoomPage, CreateRoomPageViewModel>();
+            TestApp.Run(TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToCreateRoomPageCommand);
+            var create = TestApp.ViewModelOf<CreateRoomPage, CreateRoomPageViewModel>();
             HeadlessPlatform.WaitUntil(() => create.RoomTitles != null, what: "the room form");
             TestApp.Run(create.CreateRoomCommand);
             return Lobby();
@@ -283,24 +283,18 @@ namespace Elmezo.Tests
         /// <summary>Joins a room by its ID on JoinRoomPage and waits in its lobby.</summary>
         static LobbyPageViewModel JoinRoom(Guid roomId)
         {
-            TestApp.Run(Vm<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToJoinRoomOptionsPage);
-            TestApp.Run(Vm<JoinRoomOptionsPopUpPage, JoinRoomOptionsPopUpPageViewModel>().JoinUsingRoomIdCommand);
-            var join = Vm<JoinRoomPage, JoinRoomPageViewModel>();
+            TestApp.Run(TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToJoinRoomOptionsPage);
+            TestApp.Run(TestApp.ViewModelOf<JoinRoomOptionsPopUpPage, JoinRoomOptionsPopUpPageViewModel>().JoinUsingRoomIdCommand);
+            var join = TestApp.ViewModelOf<JoinRoomPage, JoinRoomPageViewModel>();
             TestApp.On(() => join.RoomIdEntered = roomId.ToString());
             TestApp.Run(join.JoinRoomCommand);
             return Lobby();
         }
 
-        /// <summary>Waits for the page and gives its view model (TestApp.ViewModelOf waits on the main thread, which WaitUntil refuses).</summary>
-        static TViewModel Vm<TPage, TViewModel>() where TPage : Page
-        {
-            var page = TestApp.WaitForPage<TPage>();
-            return HeadlessPlatform.Invoke(() => (TViewModel)page.BindingContext);
-        }
 
         static LobbyPageViewModel Lobby()
         {
-            var lobby = Vm<LobbyPage, LobbyPageViewModel>();
+            var lobby = TestApp.ViewModelOf<LobbyPage, LobbyPageViewModel>();
             HeadlessPlatform.WaitUntil(() => lobby.Players != null, what: "the players");
             return lobby;
         }

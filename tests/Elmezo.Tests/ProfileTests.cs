@@ -36,7 +36,7 @@ namespace Elmezo.Tests
                 return record;
             });
             TestApp.Boot();
-            var login = Vm<LoginPage, LoginPageViewModel>();
+            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
             TestApp.On(() => { login.Email = email; login.Password = "secret1"; });
             TestApp.Run(login.LoginCommand);
             TestApp.WaitForPage<CarePopUpPage>();
@@ -49,28 +49,20 @@ namespace Elmezo.Tests
             TestApp.On(() => ((PopupPage)TestApp.CurrentPage).TapBackground());
             TestApp.WaitForPage<PlayOptionsPage>();
             TestApp.On(() => { var tabs = (TabbedPage)Application.Current.MainPage; tabs.CurrentPage = tabs.Children[1]; });
-            return Vm<ProfilePage, ProfilePageViewModel>();
+            return TestApp.ViewModelOf<ProfilePage, ProfilePageViewModel>();
         }
 
-        /// <summary>Waits for the page and gives its view model (TestApp.ViewModelOf waits on the main thread).</summary>
-        private static TVm Vm<TPage, TVm>() where TPage : Page
-        {
-            var page = TestApp.WaitForPage<TPage>();
-            return HeadlessPlatform.Invoke(() => (TVm)page.BindingContext);
-        }
 
-        private static IEnumerable<Element> All(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
 
         /// <summary>The views of the page the user sees.</summary>
-        private static T[] Find<T>() where T : Element => HeadlessPlatform.Invoke(() => All(TestApp.CurrentPage).OfType<T>().ToArray());
+        private static T[] Find<T>() where T : Element => HeadlessPlatform.Invoke(() => TestApp.Views(TestApp.CurrentPage).OfType<T>().ToArray());
 
         private static string[] Texts() => Find<Label>().Select(label => label.Text).ToArray();
 
         /// <summary>Taps the button or the tappable view that shows the text.</summary>
         private static void Tap(string text) => TestApp.On(() =>
         {
-            Element view = All(TestApp.CurrentPage).First(e => (e as Label)?.Text == text || (e as Button)?.Text == text);
+            Element view = TestApp.Views(TestApp.CurrentPage).First(e => (e as Label)?.Text == text || (e as Button)?.Text == text);
             if (view is Button button) { ((IButtonController)button).SendClicked(); return; }
             while (!((View)view).GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                 view = view.Parent;
@@ -116,7 +108,7 @@ namespace Elmezo.Tests
             ((IElementController)field.Entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             field.Entry.Text = text;
             ((IElementController)field.Entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-            return field.HasError ? All(field).OfType<Label>().Last().Text : null;
+            return field.HasError ? TestApp.Views(field).OfType<Label>().Last().Text : null;
         });
 
         /// <summary>Saves the edit page and gives the message of the dialog it shows.</summary>
@@ -148,7 +140,7 @@ namespace Elmezo.Tests
         {
             SignIn();
             CloseAndWait<PlayOptionsPage>();
-            var play = Vm<PlayOptionsPage, PlayOptionsPageViewModel>();
+            var play = TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>();
             Open<CreateRoomPage>("Create Room");
             Back<PlayOptionsPage>();
             Open<JoinRoomOptionsPopUpPage>("Join Room");
@@ -216,14 +208,14 @@ namespace Elmezo.Tests
             var user = SignIn("Before1");
             var profile = OpenProfileTab();
             Open<EditProfilePage>("Edit my profile");
-            var edit = Vm<EditProfilePage, EditProfilePageViewModel>();
+            var edit = TestApp.ViewModelOf<EditProfilePage, EditProfilePageViewModel>();
             TestApp.Run(edit.SelectAvatarCommand);
-            var avatars = Vm<AvatarSelectionPopUpPage, AvatarSelectionPopUpPageViewModel>();
+            var avatars = TestApp.ViewModelOf<AvatarSelectionPopUpPage, AvatarSelectionPopUpPageViewModel>();
             Assert.Equal(12, HeadlessPlatform.Invoke(() => avatars.Avatars.Count));
             TestApp.Run(avatars.PickAvatarCommand, "avatar3.png");
             TestApp.WaitForPage<EditProfilePage>();
             TestApp.Run(edit.SelectCountryCommand);
-            var countries = Vm<CountrySelectionPopUpPage, CountrySelectionPopUpPageViewModel>();
+            var countries = TestApp.ViewModelOf<CountrySelectionPopUpPage, CountrySelectionPopUpPageViewModel>();
             Type("Country", "swe");
             TestApp.Run(countries.SelectCountryCommand, HeadlessPlatform.Invoke(() => countries.Countries.Single()));
             TestApp.WaitForPage<EditProfilePage>();
@@ -251,7 +243,7 @@ namespace Elmezo.Tests
             var user = SignIn();
             OpenProfileTab();
             Open<EditProfilePage>("Edit my profile");
-            var edit = Vm<EditProfilePage, EditProfilePageViewModel>();
+            var edit = TestApp.ViewModelOf<EditProfilePage, EditProfilePageViewModel>();
             var picture = Path.Combine(Path.GetTempPath(), $"photo-{Guid.NewGuid():N}.jpg");
             File.WriteAllBytes(picture, new byte[] { 1, 2, 3, 4 });
             Environment.SetEnvironmentVariable("DEVICE_CAMERA_PICTURE", picture);
@@ -280,10 +272,10 @@ namespace Elmezo.Tests
             var user = SignIn("Cleared1", "Sweden");
             OpenProfileTab();
             Open<EditProfilePage>("Edit my profile");
-            var edit = Vm<EditProfilePage, EditProfilePageViewModel>();
+            var edit = TestApp.ViewModelOf<EditProfilePage, EditProfilePageViewModel>();
             Assert.Equal("Sweden", HeadlessPlatform.Invoke(() => Field("Country").Entry.Text));
             TestApp.Run(edit.SelectCountryCommand);
-            var countries = Vm<CountrySelectionPopUpPage, CountrySelectionPopUpPageViewModel>();
+            var countries = TestApp.ViewModelOf<CountrySelectionPopUpPage, CountrySelectionPopUpPageViewModel>();
             string[] Names() => HeadlessPlatform.Invoke(() => countries.Countries.Select(country => country.name).ToArray());
             var all = Names();
             Assert.True(all.Length > 240);
@@ -386,7 +378,7 @@ namespace Elmezo.Tests
             Opens("Feedback", "Email: to=feedback@mail.example subject=Kyubr App Feedback");
             Back<ProfilePage>();
             Open<AcknowledgementsPage>("Acknowledgements");
-            var credits = Vm<AcknowledgementsPage, AcknowledgementsPageViewModel>();
+            var credits = TestApp.ViewModelOf<AcknowledgementsPage, AcknowledgementsPageViewModel>();
             var credit = HeadlessPlatform.Invoke(() => credits.Acknowlegements[3]);
             Assert.Equal(13, HeadlessPlatform.Invoke(() => credits.Acknowlegements.Count));
             var before = DeviceLog.Entries.Count;

@@ -445,8 +445,7 @@ namespace Elmezo.Tests
         private static List<PlayerAttempt> Attempts(Race r) => Do(() => Plugin.CloudFirestore.CrossCloudFirestore.Current.Instance.Collection("Rounds")
             .Document(r.Round.Id.ToString()).Collection("PlayerAttempts").GetAsync()).ToObjects<PlayerAttempt>().Where(a => a.PlayerId == r.Me.Id).ToList();
 
-        private static IEnumerable<T> Find<T>(Element root) =>
-            new[] { root }.OfType<T>().Concat(((IElementController)root).LogicalChildren.SelectMany(Find<T>));
+        private static IEnumerable<T> Find<T>(Element root) => TestApp.Views(root).OfType<T>();
 
         // A tab's IsVisible hides its header in the strip (while solving), not its content.
         private static bool Shown(VisualElement v) => v.IsVisible && (v.Parent is TabViewItem || !(v.Parent is VisualElement parent) || Shown(parent));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
@@ -76,6 +77,10 @@ namespace Elmezo.Tests
             var page = WaitForPage<TPage>();
             return HeadlessPlatform.Invoke(() => (TViewModel)page.BindingContext);
         }
+
+        /// <summary>The element and all the views inside it.</summary>
+        public static IEnumerable<Element> Views(Element root) =>
+            new[] { root }.Concat(((IElementController)root).LogicalChildren.SelectMany(Views));
 
         /// <summary>Waits for a dialog shown since boot whose message contains the text.</summary>
         public static Dialog WaitForDialog(string text)
