@@ -21,23 +21,10 @@ namespace Elmezo.Tests
     /// <summary>Energy and ads: the low-energy pop-up, the play-options gate and the interstitial service.</summary>
     public class EnergyTests
     {
-        /// <summary>Signs a user with a player and the given energy in through the login page, and closes the welcome pop-up.</summary>
+        /// <summary>Signs a user with the given energy in and closes the welcome pop-up.</summary>
         private static User SignIn(int energy)
         {
-            var email = $"e{Guid.NewGuid():N}@mail.example";
-            var user = HeadlessPlatform.Invoke(() =>
-            {
-                var account = CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, "secret1").Result.User;
-                account.SendEmailVerificationAsync().Wait();
-                var record = new User { Id = Guid.NewGuid(), Uid = account.Uid, Email = email, DisplayName = "Racer", Energy = energy };
-                new UserRepository().AddOrUpdateUser(record).Wait();
-                return record;
-            });
-            TestApp.Boot();
-            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
-            TestApp.On(() => { login.Email = email; login.Password = "secret1"; });
-            TestApp.Run(login.LoginCommand);
-            TestApp.WaitForPage<CarePopUpPage>();
+            var user = TestApp.SignIn("Racer", energy);
             TestApp.On(() => ((PopupPage)TestApp.CurrentPage).TapBackground());
             TestApp.WaitForPage<PlayOptionsPage>();
             return user;

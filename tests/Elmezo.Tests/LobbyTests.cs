@@ -252,19 +252,11 @@ namespace Elmezo.Tests
 
         // ---- helpers ----
 
-        /// <summary>Boots the app, signs up a verified account with its user record, and signs in on LoginPage.</summary>
+        /// <summary>Signs in (the avatar named after the player) and closes the welcome pop-up with its button.</summary>
         static User SignIn(string nickname)
         {
             SynchronizationContext.SetSynchronizationContext(null);
-            TestApp.Boot();
-            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
-            var email = $"{Guid.NewGuid():N}@lobby.example";
-            var account = CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, "secret").Result.User;
-            account.SendEmailVerificationAsync().Wait();
-            var user = new User { Id = Guid.NewGuid(), Uid = account.Uid, Email = email, ProviderId = account.ProviderId, DisplayName = nickname, PhotoUrl = nickname + ".png", Energy = 5 };
-            new UserRepository().AddOrUpdateUser(user).Wait();
-            TestApp.On(() => { login.Email = email; login.Password = "secret"; });
-            TestApp.Run(login.LoginCommand);
+            var user = TestApp.SignIn(nickname, photoUrl: nickname + ".png");
             TestApp.Run(TestApp.ViewModelOf<CarePopUpPage, CarePopUpPageViewModel>().ClosePopUpCommand);
             TestApp.WaitForPage<PlayOptionsPage>();
             return user;

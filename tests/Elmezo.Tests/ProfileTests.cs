@@ -23,25 +23,7 @@ namespace Elmezo.Tests
     /// <summary>The main tabs and everything under the profile tab, after a login.</summary>
     public class ProfileTests
     {
-        /// <summary>Creates a verified account and its user record, boots the app and logs in through LoginPage.</summary>
-        private static User SignIn(string nickname = "Racer1", string country = null)
-        {
-            var email = $"p{Guid.NewGuid():N}@mail.example";
-            var user = HeadlessPlatform.Invoke(() =>
-            {
-                var account = CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, "secret1").Result.User;
-                account.SendEmailVerificationAsync().Wait();
-                var record = new User { Id = Guid.NewGuid(), Uid = account.Uid, Email = email, ProviderId = account.ProviderId, DisplayName = nickname, Country = country, Energy = 5 };
-                new UserRepository().AddOrUpdateUser(record).Wait();
-                return record;
-            });
-            TestApp.Boot();
-            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
-            TestApp.On(() => { login.Email = email; login.Password = "secret1"; });
-            TestApp.Run(login.LoginCommand);
-            TestApp.WaitForPage<CarePopUpPage>();
-            return user;
-        }
+        private static User SignIn(string nickname = "Racer1", string country = null) => TestApp.SignIn(nickname, country: country);
 
         /// <summary>Closes the welcome pop-up with a tap beside it and selects the profile tab.</summary>
         private static ProfilePageViewModel OpenProfileTab()

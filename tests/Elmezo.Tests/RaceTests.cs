@@ -377,20 +377,11 @@ namespace Elmezo.Tests
             return r;
         }
 
-        // Creates a verified account and its user record, then logs in through LoginPage.
+        // Signs in and closes the welcome pop-up.
         private static void SignIn(string nickname)
         {
-            var email = $"{Guid.NewGuid():N}@mail.example";
-            var auth = CrossFirebaseAuth.Current.Instance;
-            var account = Do(() => auth.CreateUserWithEmailAndPasswordAsync(email, "secret1"));
-            Do(() => account.User.SendEmailVerificationAsync());
-            Do(() => new UserRepository().AddOrUpdateUser(new User { Id = Guid.NewGuid(), Email = email, Uid = account.User.Uid, DisplayName = nickname, Energy = 5 }));
-            TestApp.Boot();
-            var page = TestApp.WaitForPage<LoginPage>(); // not ViewModelOf: it waits on the main thread, which WaitUntil refuses
-            var login = Get(() => (LoginPageViewModel)page.BindingContext);
-            TestApp.On(() => { login.Email = email; login.Password = "secret1"; });
-            TestApp.Run(login.LoginCommand);
-            TestApp.On(TestApp.WaitForPage<CarePopUpPage>().TapBackground);
+            TestApp.SignIn(nickname);
+            TestApp.On(((CarePopUpPage)TestApp.CurrentPage).TapBackground);
             TestApp.WaitForPage<PlayOptionsPage>();
         }
 

@@ -14,6 +14,7 @@ using Elmezo.ViewModels;
 using Elmezo.Views;
 using Plugin.CloudFirestore;
 using Plugin.FirebaseAuth;
+using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -231,23 +232,12 @@ namespace Elmezo.Tests
                 DeviceLog.Entries.Skip(before).Single());
         }
 
-        /// <summary>Creates a verified account and its user record, and signs in through LoginPage.</summary>
+        /// <summary>Signs in with no results visits counted yet.</summary>
         private static ICurrentAppUser SignIn(string name)
         {
-            var email = $"{Guid.NewGuid():N}@mail.example";
-            HeadlessPlatform.InvokeAsync(async () =>
-            {
-                var auth = CrossFirebaseAuth.Current.Instance;
-                var account = (await auth.CreateUserWithEmailAndPasswordAsync(email, "secret1")).User;
-                await auth.CurrentUser.SendEmailVerificationAsync();
-                await new UserRepository().AddOrUpdateUser(new User { Id = Guid.NewGuid(), Email = email, Uid = account.Uid, ProviderId = account.ProviderId, DisplayName = name, PhotoUrl = "avatar1.png", Energy = 5 });
-            });
-            TestApp.Boot();
-            var login = TestApp.ViewModelOf<LoginPage, LoginPageViewModel>();
-            TestApp.On(() => { login.Email = email; login.Password = "secret1"; Preferences.Set("NumberOfGamesPlayed", 0); });
-            TestApp.Run(login.LoginCommand);
-            TestApp.WaitForPage<CarePopUpPage>();
-            return login.CurrentAppUser;
+            TestApp.On(() => Preferences.Set("NumberOfGamesPlayed", 0));
+            TestApp.SignIn(name, photoUrl: "avatar1.png");
+            return HeadlessPlatform.Invoke(() => Prism.PrismApplicationBase.Current.Container.Resolve<ICurrentAppUser>());
         }
 
         /// <summary>

@@ -4,6 +4,10 @@ using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
 using Elmezo.DependencyService;
+using Elmezo.Entity;
+using Elmezo.Repositories;
+using Elmezo.ViewModels;
+using Elmezo.Views;
 using Elmezo.Host;
 using Newtonsoft.Json.Linq;
 using Plugin.CloudFirestore;
@@ -48,6 +52,29 @@ namespace Elmezo.Tests
                 dialogsBefore = UserDialogs.Shown.Count;
                 new App();
             });
+        }
+
+        /// <summary>
+        /// Creates a verified account with its user record, boots the app and signs in on the login page; the welcome
+        /// pop-up is then open.
+        /// </summary>
+        public static User SignIn(string nickname, int energy = 5, string country = null, string photoUrl = null)
+        {
+            var email = $"{Guid.NewGuid():N}@mail.example";
+            var user = HeadlessPlatform.Invoke(async () =>
+            {
+                var account = (await CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, "secret1")).User;
+                await account.SendEmailVerificationAsync();
+                var record = new User { Id = Guid.NewGuid(), Uid = account.Uid, Email = email, ProviderId = account.ProviderId, DisplayName = nickname, Country = country, PhotoUrl = photoUrl, Energy = energy };
+                await new UserRepository().AddOrUpdateUser(record);
+                return record;
+            }).Result;
+            Boot();
+            var login = ViewModelOf<LoginPage, LoginPageViewModel>();
+            On(() => { login.Email = email; login.Password = "secret1"; });
+            Run(login.LoginCommand);
+            WaitForPage<CarePopUpPage>();
+            return user;
         }
 
         /// <summary>Writes the settings document: the shipped one, changed by the given action.</summary>
