@@ -35,8 +35,7 @@ namespace Firebase.Database
         internal static readonly object Gate = new object();
         static readonly Items Items = new Items(StringComparer.Ordinal);
         static readonly List<Watch> Watches = new List<Watch>();
-        static readonly Queue<Action> Pending = new Queue<Action>();
-        static bool draining;
+        internal static readonly StandIns.Callbacks Callbacks = new StandIns.Callbacks(Gate);
         static long lastKey;
 
         internal static JToken Plain(object value) => JToken.Parse(JsonConvert.SerializeObject(value));
@@ -58,7 +57,7 @@ namespace Firebase.Database
                 apply(Items);
                 foreach (var w in Watches.ToArray()) w.Check();
             }
-            Drain();
+            Callbacks.Drain();
         }
 
         internal static void Add(Watch watch)
@@ -68,34 +67,12 @@ namespace Firebase.Database
                 Watches.Add(watch);
                 watch.Check();
             }
-            Drain();
+            Callbacks.Drain();
         }
 
         internal static void Remove(Watch watch)
         {
             lock (Gate) Watches.Remove(watch);
-        }
-
-        internal static void Deliver(SynchronizationContext context, Action callback)
-        {
-            if (context != null) context.Post(_ => callback(), null);
-            else Pending.Enqueue(callback);
-        }
-
-        static void Drain()
-        {
-            while (true)
-            {
-                Action next;
-                lock (Gate)
-                {
-                    if (draining || Pending.Count == 0) return;
-                    draining = true;
-                    next = Pending.Dequeue();
-                }
-                try { next(); }
-                finally { lock (Gate) draining = false; }
-            }
         }
     }
 
@@ -124,7 +101,7 @@ namespace Firebase.Database
                 .ToList();
             last = now.ToDictionary(c => c.Key, c => c.Value);
             if (events.Count > 0)
-                Tree.Deliver(context, () =>
+                Tree.Callbacks.Deliver(context, () =>
                 {
                     foreach (var e in events)
                         if (!disposed) fire(e.Item1, e.Item2, e.Item3);

@@ -18,8 +18,7 @@ namespace Plugin.CloudFirestore
         internal static readonly object Gate = new object();
         internal static readonly Docs Docs = new Docs(StringComparer.Ordinal);
         internal static readonly List<Watch> Watches = new List<Watch>();
-        static readonly Queue<Action> Pending = new Queue<Action>();
-        static bool draining;
+        internal static readonly StandIns.Callbacks Callbacks = new StandIns.Callbacks(Gate);
 
         internal static JToken Plain(object value) => JToken.Parse(JsonConvert.SerializeObject(value));
 
@@ -30,30 +29,9 @@ namespace Plugin.CloudFirestore
                 apply(Docs);
                 foreach (var w in Watches.ToArray()) w.Check(false);
             }
-            Drain();
+            Callbacks.Drain();
         }
 
-        internal static void Deliver(SynchronizationContext context, Action callback)
-        {
-            if (context != null) context.Post(_ => callback(), null);
-            else Pending.Enqueue(callback);
-        }
-
-        internal static void Drain()
-        {
-            while (true)
-            {
-                Action next;
-                lock (Gate)
-                {
-                    if (draining || Pending.Count == 0) return;
-                    draining = true;
-                    next = Pending.Dequeue();
-                }
-                try { next(); }
-                finally { lock (Gate) draining = false; }
-            }
-        }
     }
 
     sealed class Watch : IListenerRegistration
@@ -73,7 +51,7 @@ namespace Plugin.CloudFirestore
                 Store.Watches.Add(this);
                 Check(true);
             }
-            Store.Drain();
+            Store.Callbacks.Drain();
         }
 
         internal void Check(bool always)
@@ -83,7 +61,7 @@ namespace Plugin.CloudFirestore
                 return;
             var prev = last;
             last = now;
-            Store.Deliver(context, () => { if (!disposed) fire(prev, now); });
+            Store.Callbacks.Deliver(context, () => { if (!disposed) fire(prev, now); });
         }
 
         public void Dispose()
