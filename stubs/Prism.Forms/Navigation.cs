@@ -162,7 +162,7 @@ namespace Prism.Navigation
                 }
             }
             foreach (var page in created)
-                NavigatedTo(page, ParametersFor(page, parameters));
+                NavigatedTo(page, ParametersFor(page, parameters), isNew: true);
             ((IPageController)VisiblePage).SendAppearing();
             Navigated?.Invoke(VisiblePage);
         }
@@ -279,19 +279,16 @@ namespace Prism.Navigation
                 aware.OnNavigatedFrom(new NavigationParameters());
         }
 
-        private static void NavigatedTo(Page page, INavigationParameters parameters)
+        /// <summary>A new page gets Initialize and then OnNavigatedTo; a page shown again gets OnNavigatedTo.</summary>
+        private static void NavigatedTo(Page page, INavigationParameters parameters, bool isNew = false)
         {
-            if (page is NavigationPage || page is TabbedPage && page.BindingContext == null)
+            // A NavigationPage shares the view model of the page holding it, which has its own call.
+            if (page is NavigationPage)
                 return;
-            if (page.BindingContext is IInitialize initialize && !initialized.Contains(page))
-            {
-                initialized.Add(page);
+            if (isNew && page.BindingContext is IInitialize initialize)
                 initialize.Initialize(parameters);
-            }
             if (page.BindingContext is INavigationAware aware)
                 aware.OnNavigatedTo(parameters);
         }
-
-        private static readonly HashSet<Page> initialized = new HashSet<Page>();
     }
 }
