@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Acr.UserDialogs;
@@ -157,6 +158,13 @@ namespace Elmezo.Tests
             TestApp.Run(lobby.ToggleChatViewVisibilityCommand);
             TestApp.On(() => Assert.Equal(("Ann", "Ann.png", 0), (lobby.ChatModels[0].Username, lobby.ChatModels[0].AvatarImage, lobby.UnreadMessagesCount)));
 
+            // The countdown runs on a timer thread, one value a second: keep every value the placeholder takes.
+            var placeholders = new List<string>();
+            TestApp.On(() => lobby.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(lobby.ChatEntryPlaceholder))
+                    lock (placeholders) placeholders.Add(lobby.ChatEntryPlaceholder);
+            });
             TestApp.On(() => lobby.Message = "hi Ann");
             TestApp.Run(lobby.SendMessageCommand);
             HeadlessPlatform.WaitUntil(() => lobby.ChatModels.Count == 2, what: "my message");
@@ -171,7 +179,7 @@ namespace Elmezo.Tests
             });
             Assert.Equal(new[] { "hello", "hi Ann" }, Chats.GetAllChatsByRoundId(host.Id.ToString()).Result.Select(c => c.Content));
 
-            HeadlessPlatform.WaitUntil(() => lobby.ChatEntryPlaceholder == "Send a message in 4", what: "the countdown");
+            HeadlessPlatform.WaitUntil(() => { lock (placeholders) return placeholders.Contains("Send a message in 4"); }, what: "the countdown");
             TestApp.On(() => lobby.Message = "too soon");
             TestApp.Run(lobby.SendMessageCommand);
             HeadlessPlatform.WaitUntil(() => lobby.ChatEntryPlaceholder == "Type message...", TimeSpan.FromSeconds(8), "the end of the countdown");
