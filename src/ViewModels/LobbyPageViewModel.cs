@@ -714,9 +714,9 @@ namespace Elmezo.ViewModels
                     IsSendEnabled = false;
                     StartChatTimerCountdown();
                 }
-
-                IsBusy = false;
             }
+
+            IsBusy = false;
         }
 
         private void DeleteAllMessages()

@@ -182,11 +182,20 @@ namespace Elmezo.Tests
             HeadlessPlatform.WaitUntil(() => { lock (placeholders) return placeholders.Contains("Send a message in 4"); }, what: "the countdown");
             TestApp.On(() => lobby.Message = "too soon");
             TestApp.Run(lobby.SendMessageCommand);
-            HeadlessPlatform.WaitUntil(() => lobby.ChatEntryPlaceholder == "Type message...", TimeSpan.FromSeconds(8), "the end of the countdown");
-            TestApp.On(() => lobby.Message = "  ");
-            TestApp.Run(lobby.SendMessageCommand);
+            HeadlessPlatform.WaitUntil(() => { lock (placeholders) return placeholders.Contains("Type message..."); }, TimeSpan.FromSeconds(8), "the end of the countdown");
+            // The page's own send control: a blank message is not stored and leaves the control enabled.
+            var send = HeadlessPlatform.Invoke(() => TestApp.Views(TestApp.CurrentPage.FindByName<ChatView>("chatView")).OfType<Frame>().Single(f => f.GestureRecognizers.Count > 0));
+            void TapSend(string text)
+            {
+                HeadlessPlatform.WaitUntil(() => send.IsEnabled, what: "the send control enabled");
+                TestApp.On(() => TestApp.Views(send.Parent).OfType<CustomControls.CustomEntryWithValidation>().Single().Entry.Text = text);
+                TestApp.On(() => ((TapGestureRecognizer)send.GestureRecognizers[0]).SendTapped(send));
+            }
+            TapSend("  ");
             Thread.Sleep(300);
             Assert.Equal(2, Chats.GetAllChatsByRoundId(host.Id.ToString()).Result.Count);
+            TapSend("bye");
+            HeadlessPlatform.WaitUntil(() => Chats.GetAllChatsByRoundId(host.Id.ToString()).Result.Count == 3, what: "the message sent after a blank one");
         }
 
         [Fact]
