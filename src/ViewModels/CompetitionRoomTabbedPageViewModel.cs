@@ -653,7 +653,7 @@ namespace Elmezo.ViewModels
                                                      // Listeners are released before the UI changes, so
                                                      // later snapshots cannot advance the round or
                                                      // rebuild the tables. The removed-player subscriber
-                                                     // stays active.
+                                                     // stays active until the results page opens.
                                                      DisposeListener(_newPlayersListener);
                                                      DisposeListener(_playersAttemptsListener);
                                                      DisposeListener(_playersStatusListener);
@@ -962,9 +962,11 @@ namespace Elmezo.ViewModels
                     {"CurrentRoundId", CurrentRound.Id}
                 };
 
-                // The countdown handler is unhooked before leaving, so it no longer updates this
-                // view model. The leading "/" in the route makes Prism reset the navigation stack.
+                // The countdown handler and the removed-player subscriber are released before
+                // leaving, so they no longer act for this view model. The leading "/" in the route
+                // makes Prism reset the navigation stack.
                 _timer.Elapsed -= OnTimedEvent;
+                DisposeListener(_playersRemovedSubscriber);
                 await _navigationService.NavigateAsync("/ResultsPage", parameters);
             }
         }

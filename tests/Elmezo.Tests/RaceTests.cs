@@ -238,6 +238,43 @@ namespace Elmezo.Tests
             Assert.Equal(new[] { "Bea", r.Me.Nickname }, Get(() => new[] { vm.GoldPlayer.PlayerName, vm.SilverPlayer.PlayerName }.OrderBy(n => n != "Bea")));
         }
 
+        [Fact]
+        public void QuittingTheResultsOfAMatchStartedFromTheLobbyIsNoKick()
+        {
+            var r = new Race { Others = new List<Player> { new Player { Id = Guid.NewGuid(), Nickname = "Bea", PlayerRole = "Joiner", PlayerStatus = "Ready" } } };
+            SignIn("Me" + Guid.NewGuid().ToString("N").Substring(0, 6));
+            r.Me = Get(() => PrismApplicationBase.Current.Container.Resolve<ICurrentAppUser>().CurrentPlayer);
+            TestApp.Run(TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToCreateRoomPageCommand);
+            var create = TestApp.ViewModelOf<CreateRoomPage, CreateRoomPageViewModel>();
+            TestApp.Run(create.SelectNumberOfSolvesCommand, Get(() => create.NumberOfSolvesModels.First(s => s.NumberOfSolves == 3)));
+            TestApp.Run(create.CreateRoomCommand);
+            var lobby = TestApp.ViewModelOf<LobbyPage, LobbyPageViewModel>();
+            Do(() => PlayerRepo.AddOrUpdatePlayerInRoomAsync(r.Me.Id, r.Others[0]));
+            Until(() => lobby.IsGameReadyToStart, "everyone ready");
+            TestApp.Run(lobby.StartGameCommand);
+
+            r.Page = TestApp.WaitForPage<CompetitionRoomTabbedPage>();
+            r.Vm = Get(() => (CompetitionRoomTabbedPageViewModel)r.Page.BindingContext);
+            r.Room = Do(() => new RoomRepository().GetRoomById(r.Me.Id.ToString()));
+            r.Round = Do(() => RoundRepo.GetRoundById(r.Room.CurrentActiveRound));
+            Until(() => !r.Vm.IsBusy && r.Vm.Players?.Count == 2 && r.Vm.PlayerAttempts != null, "the competition room");
+            for (var i = 0; i < 3; i++)
+            {
+                Solve(r);
+                OtherSolves(r, r.Others[0], "20.00");
+            }
+            Until(() => r.Vm.ResultsButtonText == "View Results", "View Results");
+            TestApp.On(Get(() => Find<Button>(r.Page).Single(b => Shown(b) && b.Text == "View Results")).SendClicked);
+            Until(() => Application.Current.MainPage is ResultsPage, "the results page");
+
+            var shown = UserDialogs.Shown.Count;
+            TestApp.Run(Get(() => (ResultsPageViewModel)Application.Current.MainPage.BindingContext).QuitRoomCommand);
+            TestApp.WaitForDialog("Do you want to leave the room?").Tap("LEAVE");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            Thread.Sleep(500);
+            Assert.DoesNotContain(UserDialogs.Shown.Skip(shown), d => d.Message != null && (d.Message.Contains("kicked") || d.Message.Contains("end the game")));
+        }
+
         // The rules the jobs rest on.
 
         [Fact]
