@@ -157,8 +157,8 @@ namespace Elmezo.ViewModels
 
         public override void Initialize(INavigationParameters parameters)
         {
-            // The default selections here (4 players, Average of 5) do not match
-            // InitializeDefaultValues, which sets 6 players and 5 solves.
+            // The default selections here (4 players, Average of 5) are the ones
+            // InitializeDefaultValues stores.
             NumberOfPlayersModels = new ObservableCollection<NumberOfPlayersModel>()
             {
                 new NumberOfPlayersModel { NumberOfPlayers = 2, IsSelected = false },
@@ -355,7 +355,7 @@ namespace Elmezo.ViewModels
             // Random.Next's upper bound is exclusive, so with 4 titles the index is 0 to 3.
             CurrentRoom.RoomName = RoomTitles[rand.Next(0, RoomTitles.Count)];
             CurrentRoom.EventNameCode = "333";
-            CurrentRoom.MaxPlayers = 6;
+            CurrentRoom.MaxPlayers = 4;
             CurrentRoom.NumberOfSolves = 5;
 
             SelectedEvent = new EventModel()

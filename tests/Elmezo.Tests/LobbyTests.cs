@@ -42,10 +42,10 @@ namespace Elmezo.Tests
             HeadlessPlatform.WaitUntil(() => lobby.Players.Any(p => p.Id == ann.Id), what: "Ann in the list");
             TestApp.On(() =>
             {
-                Assert.Equal(new[] { "Hugo", "Ann", null, null, null, null }, lobby.Players.Select(p => p.Nickname));
+                Assert.Equal(new[] { "Hugo", "Ann", null, null }, lobby.Players.Select(p => p.Nickname));
                 Assert.True(lobby.IsHostPresent);
                 Assert.False(lobby.IsGameReadyToStart);
-                Assert.Equal(6, TestApp.CurrentPage.FindByName<FlexLayout>("playersLayout").Children.Count);
+                Assert.Equal(4, TestApp.CurrentPage.FindByName<FlexLayout>("playersLayout").Children.Count);
             });
 
             Players.UpdatePlayerStatusInRoomAsync(host.Id, ann, PlayerStatus.Ready).Wait();
@@ -279,7 +279,7 @@ namespace Elmezo.Tests
             return user;
         }
 
-        /// <summary>Creates a room (6 players, average of 5, 3x3) on CreateRoomPage and waits in its lobby.</summary>
+        /// <summary>Creates a room (4 players, average of 5, 3x3) on CreateRoomPage and waits in its lobby.</summary>
         static LobbyPageViewModel CreateRoom()
         {
             TestApp.Run(TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToCreateRoomPageCommand);
