@@ -1321,7 +1321,8 @@ namespace Elmezo.ViewModels
         /// <summary>
         /// An InsertOrUpdate appends one chat line. A Delete event clears the whole list, which
         /// matches the host clearing the round's chats at the end of the match. The sender's name
-        /// and avatar come from the current Players list.
+        /// and avatar come from the current Players list; a sender who is not in it, or a message
+        /// that loads before the first players snapshot, gets an empty name and the placeholder avatar.
         /// </summary>
         private void SubscribeToMessages(string roundId)
         {
@@ -1340,8 +1341,8 @@ namespace Elmezo.ViewModels
                                 ChatModels ??= new ObservableCollection<ChatModel>();
 
                                 var chatObj = obs.Object;
-                                var sender = Players.FirstOrDefault(p => p.Id == chatObj.SenderId);
-                                ChatModels.Add(new ChatModel { Chat = obs.Object, Username = sender.Nickname, AvatarImage = sender.Avatar });
+                                var sender = Players?.FirstOrDefault(p => p.Id == chatObj.SenderId);
+                                ChatModels.Add(new ChatModel { Chat = obs.Object, Username = sender?.Nickname ?? string.Empty, AvatarImage = sender?.Avatar ?? "userplaceholder.png" });
                                 break;
 
                             case Firebase.Database.Streaming.FirebaseEventType.Delete:

@@ -128,7 +128,7 @@ namespace Elmezo.Tests
         [Fact]
         public void ChatTabSendsAndShowsMessagesUnderTheRound()
         {
-            var r = Start(1, false, "Hal");
+            var r = Start(1, false, "Hal", "Bea");
             TestApp.On(() => Find<TabView>(r.Page).Single().SelectedIndex = 2);
             Assert.Equal(2, Get(() => r.Vm.SelectedTabIndex));
             var chat = Get(() => Find<ChatView>(r.Page).Single());
@@ -140,6 +140,13 @@ namespace Elmezo.Tests
             Assert.Equal(new[] { (r.Me.Nickname, "hello"), ("Hal", "hi") }, Get(() => r.Vm.ChatModels.Select(c => (c.Username, c.Chat.Content)).ToArray()));
             Assert.Equal(r.Round.Id.ToString(), Do(() => ChatRepo.GetAllChatsByRoundId(r.Round.Id.ToString()))[0].ParentInboxId);
             Until(() => r.Vm.IsSendEnabled && r.Vm.ChatEntryPlaceholder == "Type message...", "sending again");
+
+            // A message from a player who has left the match shows without a name.
+            Do(() => PlayerRepo.DeletePlayerInRoomAsync(r.Room.Id, r.Others[1].Id));
+            Until(() => r.Vm.Players.Count == 2, "Bea gone");
+            Do(() => ChatRepo.AddChatInRound(r.Round.Id.ToString(), new Chat { SenderId = r.Others[1].Id, Content = "bye" }));
+            Until(() => r.Vm.ChatModels.Count == 3, "Bea's last message");
+            Assert.Equal(("", "userplaceholder.png"), Get(() => (r.Vm.ChatModels[2].Username, r.Vm.ChatModels[2].AvatarImage)));
         }
 
         [Fact]
