@@ -298,6 +298,9 @@ namespace Elmezo.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
+            // Without a room, Initialize has already told the user and gone back.
+            if (CurrentRoom == null) return;
+
             // Coming back from the QR code or the edit page calls this again: listen once.
             DisposeListener(_playersSubscriber);
             DisposeListener(_playersRemovedSubscriber);

@@ -267,6 +267,16 @@ namespace Elmezo.Tests
             EnterTheGame(() => TestApp.Run(lobby.StartGameCommand));
         }
 
+        [Fact]
+        public void ALobbyOpenedWithoutARoomSaysSoAndGoesBack()
+        {
+            SignIn("Nora");
+            var result = HeadlessPlatform.Invoke(() => new PageNavigationService { Page = TestApp.CurrentPage }.NavigateAsync("LobbyPage")).Result;
+            Assert.Null(result.Exception);
+            TestApp.WaitForDialog("Oops. Something went wrong in getting the room details.");
+            TestApp.WaitForPage<PlayOptionsPage>();
+        }
+
         // ---- helpers ----
 
         /// <summary>Signs in (the avatar named after the player) and closes the welcome pop-up with its button.</summary>
