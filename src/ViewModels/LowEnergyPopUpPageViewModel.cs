@@ -66,6 +66,11 @@ namespace Elmezo.ViewModels
                 CrossMTAdmob.Current.OnRewardedLoaded += OnRewardedLoaded;
                 CrossMTAdmob.Current.OnRewardedFailedToLoad += OnRewardedFailedToLoad;
             }
+            else
+            {
+                // With no ads to watch, the energy is claimed as when an ad fails to load.
+                AdStatus = "Failed";
+            }
         }
         #endregion
 

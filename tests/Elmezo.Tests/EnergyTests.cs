@@ -63,6 +63,18 @@ namespace Elmezo.Tests
 
             TestApp.Run(popUp.ExecuteActionCommand);
             TestApp.WaitForPage<PlayOptionsPage>();
+
+            // With ads turned off while the pop-up opens, the energy is claimed and the pop-up closes.
+            HeadlessPlatform.InvokeAsync(async () =>
+            {
+                popUp.AppConfiguration.AppSettings.IsAdvertisementEnabled = false;
+                await new PageNavigationService { Page = TestApp.CurrentPage }.NavigateAsync("LowEnergyPopUpPage");
+            });
+            popUp = TestApp.ViewModelOf<LowEnergyPopUpPage, LowEnergyPopUpPageViewModel>();
+            TestApp.Run(popUp.ExecuteActionCommand);
+            HeadlessPlatform.WaitUntil(() => popUp.AdStatus == "Rewarded", what: "energy claimed without ads");
+            TestApp.Run(popUp.ExecuteActionCommand);
+            TestApp.WaitForPage<PlayOptionsPage>();
             TestApp.Run(playOptions.NavigateToJoinRoomOptionsPage);
             TestApp.WaitForPage<JoinRoomOptionsPopUpPage>();
         }
