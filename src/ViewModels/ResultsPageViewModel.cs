@@ -395,7 +395,10 @@ namespace Elmezo.ViewModels
                 catch (CloudFirestoreException) { }
 
                 // Guests do not navigate on their own. They follow the host, who triggers the move
-                // by setting the room status to InLobby.
+                // by setting the room status to InLobby. A second tap replaces the listeners of the
+                // first.
+                DisposeListener(_currentRoomListener);
+                DisposeListener(_playersRemovedListener);
                 _currentRoomListener = CrossCloudFirestore
                     .Current
                     .Instance
@@ -476,9 +479,11 @@ namespace Elmezo.ViewModels
                 if (answer)
                 {
                     await _playerRepository.DeletePlayerInRoomAsync(CurrentAppUser.CurrentPlayer.CurrentRoomId, CurrentAppUser.CurrentPlayer.Id);
-                    // The room id is cleared only after the delete succeeds. If the delete throws,
-                    // the player stays in the room.
+                    // The room id is cleared, and the room listeners of BackToRoom released, only
+                    // after the delete succeeds. If the delete throws, the player stays in the room.
                     CurrentAppUser.CurrentPlayer.CurrentRoomId = Guid.Empty;
+                    DisposeListener(_currentRoomListener);
+                    DisposeListener(_playersRemovedListener);
 
                     if (AppConfiguration.AppSettings.IsInstertialAdsEnabled)
                     {

@@ -78,6 +78,7 @@ namespace Elmezo.Tests
             var opened = WithLobbyProbe(() =>
             {
                 TestApp.Run(vm.BackToRoomCommand);
+                TestApp.Run(vm.BackToRoomCommand);
                 HeadlessPlatform.WaitUntil(() => Status(roomId, me.CurrentPlayer.Id) == "NotReady", what: "NotReady");
                 Assert.IsType<ResultsPage>(TestApp.CurrentPage);
                 var room = Read(() => new RoomRepository().GetRoomById(roomId));
@@ -85,6 +86,15 @@ namespace Elmezo.Tests
                 HeadlessPlatform.InvokeAsync(() => new RoomRepository().AddOrUpdateRoom(room));
             });
             Assert.Equal(("InLobby", true), (opened.Room.Status, opened.IsFromResults));
+
+            // Back to room was tapped twice. After leaving the lobby, the host leaving is no longer this player's business.
+            TestApp.Run(TestApp.ViewModelOf<LobbyPage, LobbyPageViewModel>().LeaveRoomCommand);
+            TestApp.WaitForDialog("Do you want to leave the room?").Tap("LEAVE");
+            TestApp.WaitForPage<PlayOptionsPage>();
+            var shown = UserDialogs.Shown.Count;
+            HeadlessPlatform.InvokeAsync(() => new PlayerRepository().DeletePlayerInRoomAsync(roomId, opened.Room.Id));
+            TestApp.On(() => { });
+            Assert.Equal(shown, UserDialogs.Shown.Count);
         }
 
         [Fact]
@@ -115,14 +125,24 @@ namespace Elmezo.Tests
             var confirm = UserDialogs.Shown.Last();
             Assert.Equal(("Do you want to leave the room?", "LEAVE", "CANCEL"), (confirm.Message, confirm.Buttons[0], confirm.Buttons[1]));
             confirm.Tap("CANCEL");
+            // Then quitting while waiting for the host after back to room.
+            TestApp.Run(vm.BackToRoomCommand);
+            HeadlessPlatform.WaitUntil(() => Status(roomId, me.CurrentPlayer.Id) == "NotReady", what: "NotReady");
             TestApp.Run(vm.QuitRoomCommand);
             Assert.Equal(2, Read(() => new PlayerRepository().GetAllPlayersInRoomAsync(roomId)).Count());
             Assert.IsType<ResultsPage>(TestApp.CurrentPage);
 
             UserDialogs.Shown.Last().Tap("LEAVE");
             TestApp.WaitForPage<PlayOptionsPage>();
-            Assert.Equal("Bea", Read(() => new PlayerRepository().GetAllPlayersInRoomAsync(roomId)).Single().Nickname);
+            var bea = Read(() => new PlayerRepository().GetAllPlayersInRoomAsync(roomId)).Single();
+            Assert.Equal("Bea", bea.Nickname);
             Assert.Equal(Guid.Empty, me.CurrentPlayer.CurrentRoomId);
+
+            // The host leaving later is no longer this player's business.
+            var shown = UserDialogs.Shown.Count;
+            HeadlessPlatform.InvokeAsync(() => new PlayerRepository().DeletePlayerInRoomAsync(roomId, bea.Id));
+            TestApp.On(() => { });
+            Assert.Equal(shown, UserDialogs.Shown.Count);
         }
 
         [Fact]
@@ -242,12 +262,12 @@ namespace Elmezo.Tests
 
         /// <summary>
         /// Saves a finished round of event 333 (the signed-in user first, the host unless hostIsMe is false, then the
-        /// second player is) and opens /ResultsPage with the parameters the competition room sends.
+        /// second player is; the room takes its host's Id, as CreateRoomPage does) and opens /ResultsPage with the parameters the competition room sends.
         /// </summary>
         private static ResultsPageViewModel ShowResults(ICurrentAppUser me, bool hostIsMe, params (string Name, string Results)[] players)
         {
             var solves = players[0].Results.Split(' ').Length;
-            var room = new Room { Id = Guid.NewGuid(), RoomName = "Results", EventNameCode = "333", MaxPlayers = 8, NumberOfSolves = solves, Status = "Playing", LoadingPercentage = 100 };
+            var room = new Room { Id = hostIsMe ? me.CurrentPlayer.Id : Guid.NewGuid(), RoomName = "Results", EventNameCode = "333", MaxPlayers = 8, NumberOfSolves = solves, Status = "Playing", LoadingPercentage = 100 };
             var round = new SolveAttemptRound { Id = Guid.NewGuid(), RoomId = room.Id, EventNameCode = "333", NumberOfSolves = solves };
             for (int n = 1; n <= solves; n++)
                 round.Scrambles.Add(new ScrambleAttempt { Id = Guid.NewGuid(), AttemptNumber = n, Scramble = $"R U{n}" });
@@ -257,7 +277,7 @@ namespace Elmezo.Tests
                 await new RoundRepository().AddOrUpdateRound(round);
                 for (int i = 0; i < players.Length; i++)
                 {
-                    var player = i == 0 ? me.CurrentPlayer : new Player { Id = Guid.NewGuid(), Nickname = players[i].Name, Avatar = "avatar2.png" };
+                    var player = i == 0 ? me.CurrentPlayer : new Player { Id = !hostIsMe && i == 1 ? room.Id : Guid.NewGuid(), Nickname = players[i].Name, Avatar = "avatar2.png" };
                     player.CurrentRoomId = room.Id;
                     player.PlayerRole = (hostIsMe ? i == 0 : i == 1) ? "Host" : "Joiner";
                     player.PlayerStatus = "Done";
