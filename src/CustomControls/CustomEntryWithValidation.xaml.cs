@@ -408,6 +408,14 @@ namespace Elmezo.CustomControls
                     string output = inputText.TrimStart('0');
                     int length = output.Length;
 
+                    // Typed digits that come to zero, such as a single "0" or digits deleted back
+                    // to zeros, empty the field, which then shows no error.
+                    if (length == 0 && !HasError)
+                    {
+                        customEntry.Text = string.Empty;
+                        break;
+                    }
+
                     // One or two digits are hundredths only. For example, "5" becomes "0.05" and
                     // "42" becomes "0.42".
                     if (length <= 2)

@@ -209,6 +209,8 @@ namespace Elmezo.Tests
                 Until(() => r.Vm.IsManualTimeInputVisible && r.Vm.IsSubmitManualTimeInputError, "the time input");
                 TestApp.On(() => entry.Entry.Text = "6000");
                 Until(() => r.Vm.TimeEntered == "60.00" && r.Vm.IsSubmitManualTimeInputError, "seconds refused");
+                TestApp.On(() => entry.Entry.Text = "0");
+                Until(() => r.Vm.TimeEntered == "" && !entry.HasError, "zero emptied");
                 TestApp.On(() => entry.Entry.Text = "1234");
                 Until(() => r.Vm.TimeEntered == "12.34" && !r.Vm.IsSubmitManualTimeInputError, "a valid time");
                 Tap(r.Page, "DNF");
