@@ -56,10 +56,10 @@ namespace Elmezo.CustomControls
             if (!(bindable is PlayerLobbyTemplate customView))
                 return;
 
-            // A null player shows the vacant dashed-circle seat. The background color set for a
-            // taken seat is not reset here.
+            // A null player shows the vacant dashed-circle seat, without the taken seat's tint.
             if ( newValue == null )
             {
+                customView.ClearValue(BackgroundColorProperty);
                 customView.PlayerGrid.IsVisible = false;
                 customView.PlayerVacantGrid.IsVisible = true;
                 return;
@@ -73,8 +73,7 @@ namespace Elmezo.CustomControls
             if (player.Id == Guid.Empty)
                 return;
 
-            // This tint is only ever applied, so a card that once held a player keeps it after
-            // becoming vacant.
+            // The tint marks a taken seat; a vacant seat clears it.
             customView.BackgroundColor = Color.FromHex("e9f0fc");
             customView.PlayerGrid.IsVisible = true;
             customView.PlayerVacantGrid.IsVisible = false;

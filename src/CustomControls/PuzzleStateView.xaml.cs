@@ -177,6 +177,9 @@ namespace Elmezo.CustomControls
                         $"\"{puzzleStateView.PuzzleDimensions} \")";
 
                     break;
+                default:
+                    // No drawing for this puzzle: the previous puzzle's script is not run again.
+                    return;
             }
 
             if (string.IsNullOrEmpty(puzzleStateView.Scramble) ||

@@ -97,8 +97,8 @@ namespace Elmezo.Services
         }
 
         /// <summary>
-        /// Builds one round of attempts numbered 1 to 5, each with a new Id. The work runs off the
-        /// calling thread because generating a scramble can be slow.
+        /// Builds one round of attempts numbered 1 to scrambleCount, each with a new Id. The work
+        /// runs off the calling thread because generating a scramble can be slow.
         /// </summary>
         public async Task<List<ScrambleAttempt>> GenerateScrambles(string eventCode, int scrambleCount)
         {
@@ -106,8 +106,7 @@ namespace Elmezo.Services
 
             await Task.Run(() =>
             {
-                // The round size is fixed at five, the count for an official-style round.
-                for (int x = 1; x <= 5; x++)
+                for (int x = 1; x <= scrambleCount; x++)
                 {
                     var scramble = GenerateScramble(eventCode);
 

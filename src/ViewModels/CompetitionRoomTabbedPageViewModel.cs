@@ -1196,14 +1196,20 @@ namespace Elmezo.ViewModels
                         DisposeListener(_playersStatusListener);
                         DisposeListener(_chatsListener);
 
-                        // Set before the delete because _playersRemovedSubscriber is not disposed
-                        // here. Its handler must see this removal as voluntary.
+                        // Set before the delete because _playersRemovedSubscriber is disposed only
+                        // after it. Its handler must see this removal as voluntary.
                         _isUserLeftVoluntarily = true;
                         await _playerRepository.DeletePlayerInRoomAsync(_roomId, CurrentAppUser.CurrentPlayer.Id);
+                        DisposeListener(_playersRemovedSubscriber);
                     }
                     else
                     {
                         await _roundRepository.DeleteRoundById(CurrentRound.Id);
+                        DisposeListener(_playersRemovedSubscriber);
+                        DisposeListener(_newPlayersListener);
+                        DisposeListener(_playersAttemptsListener);
+                        DisposeListener(_playersStatusListener);
+                        DisposeListener(_chatsListener);
                     }
 
                     await NavigateToTabbedPage();

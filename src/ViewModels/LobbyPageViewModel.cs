@@ -386,6 +386,7 @@ namespace Elmezo.ViewModels
                             DisposeListener(_playersSubscriber);
                             DisposeListener(_playersRemovedSubscriber);
                             DisposeListener(_currentRoomSubscriber);
+                            DisposeListener(_chatsListener);
                             await NavigateToTabbedPage(null);
                         }
                     }
@@ -609,12 +610,12 @@ namespace Elmezo.ViewModels
             try
             {
                 await _playerRepository.UpdatePlayerStatusInRoomAsync(CurrentRoom.Id, CurrentAppUser.CurrentPlayer, playerStatus);
-                // The local status is updated only after the repository call succeeds. Failures
-                // are swallowed, so the button gives no feedback when the update fails.
+                // The local status is updated only after the repository call succeeds.
                 CurrentAppUser.CurrentPlayer.PlayerStatus = playerStatus.ToString();
             }
             catch (Exception)
             {
+                await UserDialogs.Instance.AlertAsync("Something went wrong in changing your status. Please try again.", null, "OK");
             }
         }
 

@@ -519,7 +519,7 @@ namespace Elmezo.ViewModels
                 await Task.Delay(100); // needs time to hide the share button
 
                 var screenshot = await Screenshot.CaptureAsync();
-                var stream = await screenshot.OpenReadAsync();
+                using var stream = await screenshot.OpenReadAsync();
                 // A new Guid in each file name means the CreateNew mode below never finds an
                 // existing file.
                 var file = Path.Combine(FileSystem.CacheDirectory, $"kyubr-{Guid.NewGuid()}.png");

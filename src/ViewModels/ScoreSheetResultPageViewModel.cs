@@ -251,9 +251,9 @@ namespace Elmezo.ViewModels
                 stringBuilder.Append("Scrambles:\n");
                 // Scrambles are taken from the first player's attempts, on the assumption that
                 // every player in the session solved the same scrambles. If the list is empty,
-                // firstModel is null.
+                // no scrambles are listed.
                 var firstModel = PlayerAo5Models.FirstOrDefault();
-                puzzles = firstModel.PlayerAttempts;
+                puzzles = firstModel?.PlayerAttempts ?? puzzles;
             }
             else
             {
@@ -280,7 +280,7 @@ namespace Elmezo.ViewModels
                 stringBuilder.Append("\n\n");
                 stringBuilder.Append("Scrambles:\n");
                 var firstModel = PlayerMo3Models.FirstOrDefault();
-                puzzles = firstModel.PlayerAttempts;
+                puzzles = firstModel?.PlayerAttempts ?? puzzles;
             }
 
             
