@@ -85,16 +85,17 @@ namespace Elmezo.ViewModels
         {
             try
             {
-                // "Cancel" or dismissing the sheet falls through to the camera branch, since only
-                // "Pick Photo" is matched.
+                // "Cancel" or dismissing the sheet matches neither option and ends here.
                 var action = await UserDialogs.Instance.ActionSheetAsync("Select option", "Cancel", null, null, "Capture Photo", "Pick Photo");
 
                 FileResult photo;
 
                 if (action == "Pick Photo")
                     photo = await MediaPicker.PickPhotoAsync();
-                else
+                else if (action == "Capture Photo")
                     photo = await MediaPicker.CapturePhotoAsync();
+                else
+                    return;
 
                 // Null when the user backs out of the picker or camera.
                 if (photo == null)

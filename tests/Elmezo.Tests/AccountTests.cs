@@ -194,6 +194,11 @@ namespace Elmezo.Tests
                 Environment.SetEnvironmentVariable("DEVICE_CAMERA_PICTURE", picture);
                 TapAvatar();
                 TestApp.WaitForPage<AvatarSelectionPopUpPage>();
+                // Cancelling the option sheet leaves the pop-up open; the camera is not taken.
+                Tap("Select photo");
+                TestApp.WaitForDialog("Select option").Tap("Cancel");
+                System.Threading.Thread.Sleep(500);
+                Assert.IsType<AvatarSelectionPopUpPage>(TestApp.CurrentPage);
                 Tap("Select photo");
                 TestApp.WaitForDialog("Select option").Tap("Pick Photo");
                 TestApp.WaitForPage<CreatePlayerPage>();
