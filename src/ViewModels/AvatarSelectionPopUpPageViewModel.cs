@@ -133,10 +133,10 @@ namespace Elmezo.ViewModels
 
             // save the file into local storage
             var newFile = Path.Combine(FileSystem.CacheDirectory, photo.FileName);
-            // File.OpenWrite does not truncate, so a shorter photo written over an older file of
-            // the same name keeps trailing old bytes.
+            // File.Create truncates, so a shorter photo written over an older file of the same
+            // name keeps none of its bytes.
             using (var stream = await photo.OpenReadAsync())
-            using (var newStream = File.OpenWrite(newFile))
+            using (var newStream = File.Create(newFile))
                 await stream.CopyToAsync(newStream);
 
             _photoPath = newFile;
