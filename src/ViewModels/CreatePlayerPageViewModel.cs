@@ -153,9 +153,9 @@ namespace Elmezo.ViewModels
                                             .Child($"{CurrentAppUser.CurrentUser.Id}.jpg")
                                             .GetDownloadUrlAsync();
 
-                    // On this path only the user's PhotoUrl gets the uploaded URL; the player's
-                    // Avatar is left unchanged.
+                    // Both the user's PhotoUrl and the player's Avatar get the uploaded URL.
                     CurrentAppUser.CurrentUser.PhotoUrl = uri.ToString();
+                    CurrentAppUser.CurrentPlayer.Avatar = uri.ToString();
                 }
                 else
                 {

@@ -215,6 +215,7 @@ namespace Elmezo.Tests
             var stored = StoredUser(email);
             Assert.EndsWith($"/ProfileImages/{stored.Id}.jpg", stored.PhotoUrl);
             Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(new Uri(stored.PhotoUrl).LocalPath));
+            Assert.Equal(stored.PhotoUrl, HeadlessPlatform.Invoke(() => vm.CurrentAppUser.CurrentPlayer.Avatar));
         }
 
         [Fact]
