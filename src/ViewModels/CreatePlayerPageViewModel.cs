@@ -176,6 +176,10 @@ namespace Elmezo.ViewModels
                 // The flag tells the tabbed page that this is the first entry after setup.
                 await NavigateToTabbedPage(navParam);
             }
+            catch (Exception)
+            {
+                UserDialogs.Instance.Alert("Something went wrong.", "Oops", "OK");
+            }
             finally
             {
                 IsBusy = false;

@@ -173,6 +173,10 @@ namespace Elmezo.ViewModels
                 };
                 await _navigationService.GoBackAsync();
             }
+            catch (Exception)
+            {
+                UserDialogs.Instance.Alert("Something went wrong.", "Oops", "OK");
+            }
             finally
             {
                 IsBusy = false;

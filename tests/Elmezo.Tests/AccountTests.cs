@@ -10,6 +10,7 @@ using Elmezo.Views;
 using FFImageLoading.Forms;
 using Plugin.CloudFirestore;
 using Plugin.FirebaseAuth;
+using Prism.Navigation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -189,6 +190,13 @@ namespace Elmezo.Tests
                 png.CopyTo(file);
             var email = NewEmail();
             var vm = ToCreatePlayer(email);
+            Type("Enter your name", "Photo1");
+            // A photo that cannot be read for the upload is reported, and the page stays.
+            var unreadable = new MemoryStream();
+            unreadable.Dispose();
+            TestApp.On(() => vm.OnNavigatedTo(new NavigationParameters { { "PhotoPath", picture }, { "Stream", unreadable } }));
+            Assert.Equal("Something went wrong.", NextAlert(() => Tap("Go")));
+            Assert.IsType<CreatePlayerPage>(TestApp.CurrentPage);
             try
             {
                 Environment.SetEnvironmentVariable("DEVICE_CAMERA_PICTURE", picture);
@@ -209,7 +217,6 @@ namespace Elmezo.Tests
             }
             Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(HeadlessPlatform.Invoke(() => vm.PlayerAvatar)));
 
-            Type("Enter your name", "Photo1");
             Tap("Go");
             AtTabs();
             var stored = StoredUser(email);

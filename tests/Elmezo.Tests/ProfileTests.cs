@@ -12,6 +12,7 @@ using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using Plugin.CloudFirestore;
 using Plugin.FirebaseAuth;
+using Prism.Navigation;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -228,6 +229,12 @@ namespace Elmezo.Tests
             var edit = TestApp.ViewModelOf<EditProfilePage, EditProfilePageViewModel>();
             var picture = Path.Combine(Path.GetTempPath(), $"photo-{Guid.NewGuid():N}.jpg");
             File.WriteAllBytes(picture, new byte[] { 1, 2, 3, 4 });
+            // A photo that cannot be read for the upload is reported, and the page stays.
+            var unreadable = new MemoryStream();
+            unreadable.Dispose();
+            TestApp.On(() => edit.OnNavigatedTo(new NavigationParameters { { "PhotoPath", picture }, { "Stream", unreadable } }));
+            Assert.Equal("Something went wrong.", Save());
+            Assert.IsType<EditProfilePage>(TestApp.CurrentPage);
             Environment.SetEnvironmentVariable("DEVICE_CAMERA_PICTURE", picture);
             try
             {
