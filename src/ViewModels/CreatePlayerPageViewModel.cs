@@ -139,7 +139,9 @@ namespace Elmezo.ViewModels
                     // The file is named after the user Id, so a later upload overwrites the
                     // earlier photo. The download URL can only be fetched after the upload
                     // finishes.
-                    await CrossFirebaseStorage.Current
+                    // The picked photo's stream is closed when the upload ends.
+                    using (_stream)
+                        await CrossFirebaseStorage.Current
                                             .Instance
                                             .RootReference
                                             .Child("ProfileImages")

@@ -140,7 +140,9 @@ namespace Elmezo.ViewModels
                 // If a new photo stream was provided instead of a local avatar.
                 if (!_isPhotoFromLocal && _isPhotoUpdated)
                 {
-                    await CrossFirebaseStorage.Current
+                    // The picked photo's stream is closed when the upload ends.
+                    using (_stream)
+                        await CrossFirebaseStorage.Current
                                             .Instance
                                             .RootReference
                                             .Child("ProfileImages")
