@@ -117,6 +117,10 @@ namespace Elmezo.ViewModels
 
         public async Task SaveProfileAsync()
         {
+            // A save still running (IsBusy is raised by IsConnectedToInternet) ignores another tap.
+            if (IsBusy)
+                return;
+
             try
             {
                 if (!IsConnectedToInternet())
