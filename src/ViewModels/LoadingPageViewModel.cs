@@ -92,8 +92,8 @@ namespace Elmezo.ViewModels
                     return;
                 }
 
-                // CurrentBuild must be an integer build number, or the parse throws and is
-                // rethrown as a general exception.
+                // CurrentBuild must be an integer build number, or the parse throws and the
+                // catch below goes to login.
                 int currentBuild = int.Parse(VersionTracking.CurrentBuild);
 
                 // A remote LatestAppVersionNumber above this build forces the update page before
@@ -117,8 +117,10 @@ namespace Elmezo.ViewModels
             }
             catch (Exception ex)
             {
-                // Thrown from inside the listener callback, so the original error is lost here.
-                throw new Exception("Failed in getting AppSettings");
+                // Nothing handles an exception thrown inside the listener callback, so a failure
+                // goes to login, as in Initialize.
+                await Task.Delay(500);
+                await _navigationService.NavigateAsync("/NavPage/LoginPage");
             }
         }
 

@@ -38,6 +38,20 @@ namespace Elmezo.Tests
         }
 
         [Fact]
+        public void UnreadableSettingsGoToLogin()
+        {
+            try
+            {
+                TestApp.Boot(settings => settings["LatestAppVersionNumber"] = "1.0.3");
+                TestApp.WaitForPage<LoginPage>();
+            }
+            finally
+            {
+                RestoreSettings();
+            }
+        }
+
+        [Fact]
         public void MaintenanceGoesToMaintenancePage()
         {
             try
