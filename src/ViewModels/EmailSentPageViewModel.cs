@@ -184,12 +184,12 @@ namespace Elmezo.ViewModels
         /// </summary>
         private int _countSeconds = 60;
         /// <summary>
-        /// Each call makes a new timer and subscribes a new handler without stopping the previous
-        /// one.
+        /// Each call stops the previous timer and starts a new one with its own handler.
         /// </summary>
         private void StartTimerCountdown()
         {
             IsResendEmailEnabled = false;
+            _timer?.Dispose();
             _timer = new System.Timers.Timer { Interval = 1000 };
             _timer.Elapsed += OnTimedEvent;
             _timer.Enabled = true;
