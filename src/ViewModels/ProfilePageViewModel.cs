@@ -153,9 +153,11 @@ namespace Elmezo.ViewModels
             }
             catch (FeatureNotSupportedException)
             {
+                UserDialogs.Instance.Alert("Feature is not supported on the device.", "Not supported", "OK");
             }
             catch (Exception)
             {
+                UserDialogs.Instance.Alert("Something went wrong.", "Oops", "OK");
             }
         }
     }

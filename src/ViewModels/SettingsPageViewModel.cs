@@ -143,10 +143,12 @@ namespace Elmezo.ViewModels
             catch (FeatureNotSupportedException)
             {
                 // Email is not supported on this device
+                UserDialogs.Instance.Alert("Feature is not supported on the device.", "Not supported", "OK");
             }
             catch (Exception)
             {
                 // Some other exception occurred
+                UserDialogs.Instance.Alert("Something went wrong.", "Oops", "OK");
             }
         }
         
