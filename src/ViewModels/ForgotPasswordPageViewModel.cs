@@ -76,6 +76,12 @@ namespace Elmezo.ViewModels
                 // The trimmed address is used both for the request and for EmailSentPage, so a
                 // resend goes to the same address.
                 var trimmedEmail = Email.Trim();
+                if (!IsValidEmail(trimmedEmail))
+                {
+                    UserDialogs.Instance.Alert("Email is not valid.", null, "OK");
+                    return;
+                }
+
                     await CrossFirebaseAuth.Current.Instance.SendPasswordResetEmailAsync(trimmedEmail);
                   
                     NavigationParameters param = new NavigationParameters()
