@@ -31,7 +31,7 @@ namespace Elmezo.CustomControls
         /// made on the control.
         /// </summary>
         public static readonly BindableProperty ButtonStatusProperty =
-                   BindableProperty.Create(nameof(ButtonStatus), typeof(ButtonStatusEnum), typeof(CustomEntryWithValidation), ButtonStatusEnum.Initialized, defaultBindingMode: BindingMode.TwoWay, propertyChanged: ButtonStatusPropertyChanged);
+                   BindableProperty.Create(nameof(ButtonStatus), typeof(ButtonStatusEnum), typeof(CustomSubButtonWithSuccessIndicator), ButtonStatusEnum.Initialized, defaultBindingMode: BindingMode.TwoWay, propertyChanged: ButtonStatusPropertyChanged);
 
         public CustomSubButtonWithSuccessIndicator()
         {
