@@ -85,16 +85,17 @@ namespace Elmezo.ViewModels
         {
             try
             {
-                // "Cancel" or dismissing the sheet falls through to the camera branch, since only
-                // "Pick Photo" is matched.
+                // "Cancel" or dismissing the sheet matches neither option and ends here.
                 var action = await UserDialogs.Instance.ActionSheetAsync("Select option", "Cancel", null, null, "Capture Photo", "Pick Photo");
 
                 FileResult photo;
 
                 if (action == "Pick Photo")
                     photo = await MediaPicker.PickPhotoAsync();
-                else
+                else if (action == "Capture Photo")
                     photo = await MediaPicker.CapturePhotoAsync();
+                else
+                    return;
 
                 // Null when the user backs out of the picker or camera.
                 if (photo == null)
@@ -132,10 +133,10 @@ namespace Elmezo.ViewModels
 
             // save the file into local storage
             var newFile = Path.Combine(FileSystem.CacheDirectory, photo.FileName);
-            // File.OpenWrite does not truncate, so a shorter photo written over an older file of
-            // the same name keeps trailing old bytes.
+            // File.Create truncates, so a shorter photo written over an older file of the same
+            // name keeps none of its bytes.
             using (var stream = await photo.OpenReadAsync())
-            using (var newStream = File.OpenWrite(newFile))
+            using (var newStream = File.Create(newFile))
                 await stream.CopyToAsync(newStream);
 
             _photoPath = newFile;

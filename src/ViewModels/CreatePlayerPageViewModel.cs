@@ -139,7 +139,9 @@ namespace Elmezo.ViewModels
                     // The file is named after the user Id, so a later upload overwrites the
                     // earlier photo. The download URL can only be fetched after the upload
                     // finishes.
-                    await CrossFirebaseStorage.Current
+                    // The picked photo's stream is closed when the upload ends.
+                    using (_stream)
+                        await CrossFirebaseStorage.Current
                                             .Instance
                                             .RootReference
                                             .Child("ProfileImages")
@@ -153,9 +155,9 @@ namespace Elmezo.ViewModels
                                             .Child($"{CurrentAppUser.CurrentUser.Id}.jpg")
                                             .GetDownloadUrlAsync();
 
-                    // On this path only the user's PhotoUrl gets the uploaded URL; the player's
-                    // Avatar is left unchanged.
+                    // Both the user's PhotoUrl and the player's Avatar get the uploaded URL.
                     CurrentAppUser.CurrentUser.PhotoUrl = uri.ToString();
+                    CurrentAppUser.CurrentPlayer.Avatar = uri.ToString();
                 }
                 else
                 {
@@ -175,6 +177,10 @@ namespace Elmezo.ViewModels
                 
                 // The flag tells the tabbed page that this is the first entry after setup.
                 await NavigateToTabbedPage(navParam);
+            }
+            catch (Exception)
+            {
+                UserDialogs.Instance.Alert("Something went wrong.", "Oops", "OK");
             }
             finally
             {

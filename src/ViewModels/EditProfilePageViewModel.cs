@@ -117,6 +117,10 @@ namespace Elmezo.ViewModels
 
         public async Task SaveProfileAsync()
         {
+            // A save still running (IsBusy is raised by IsConnectedToInternet) ignores another tap.
+            if (IsBusy)
+                return;
+
             try
             {
                 if (!IsConnectedToInternet())
@@ -140,7 +144,9 @@ namespace Elmezo.ViewModels
                 // If a new photo stream was provided instead of a local avatar.
                 if (!_isPhotoFromLocal && _isPhotoUpdated)
                 {
-                    await CrossFirebaseStorage.Current
+                    // The picked photo's stream is closed when the upload ends.
+                    using (_stream)
+                        await CrossFirebaseStorage.Current
                                             .Instance
                                             .RootReference
                                             .Child("ProfileImages")
@@ -172,6 +178,10 @@ namespace Elmezo.ViewModels
                     Avatar = TempCurrentUser.PhotoUrl,
                 };
                 await _navigationService.GoBackAsync();
+            }
+            catch (Exception)
+            {
+                UserDialogs.Instance.Alert("Something went wrong.", "Oops", "OK");
             }
             finally
             {

@@ -10,6 +10,7 @@ using Elmezo.Views;
 using FFImageLoading.Forms;
 using Plugin.CloudFirestore;
 using Plugin.FirebaseAuth;
+using Prism.Navigation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -189,11 +190,23 @@ namespace Elmezo.Tests
                 png.CopyTo(file);
             var email = NewEmail();
             var vm = ToCreatePlayer(email);
+            Type("Enter your name", "Photo1");
+            // A photo that cannot be read for the upload is reported, and the page stays.
+            var unreadable = new MemoryStream();
+            unreadable.Dispose();
+            TestApp.On(() => vm.OnNavigatedTo(new NavigationParameters { { "PhotoPath", picture }, { "Stream", unreadable } }));
+            Assert.Equal("Something went wrong.", NextAlert(() => Tap("Go")));
+            Assert.IsType<CreatePlayerPage>(TestApp.CurrentPage);
             try
             {
                 Environment.SetEnvironmentVariable("DEVICE_CAMERA_PICTURE", picture);
                 TapAvatar();
                 TestApp.WaitForPage<AvatarSelectionPopUpPage>();
+                // Cancelling the option sheet leaves the pop-up open; the camera is not taken.
+                Tap("Select photo");
+                TestApp.WaitForDialog("Select option").Tap("Cancel");
+                System.Threading.Thread.Sleep(500);
+                Assert.IsType<AvatarSelectionPopUpPage>(TestApp.CurrentPage);
                 Tap("Select photo");
                 TestApp.WaitForDialog("Select option").Tap("Pick Photo");
                 TestApp.WaitForPage<CreatePlayerPage>();
@@ -204,12 +217,12 @@ namespace Elmezo.Tests
             }
             Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(HeadlessPlatform.Invoke(() => vm.PlayerAvatar)));
 
-            Type("Enter your name", "Photo1");
             Tap("Go");
             AtTabs();
             var stored = StoredUser(email);
             Assert.EndsWith($"/ProfileImages/{stored.Id}.jpg", stored.PhotoUrl);
             Assert.Equal(File.ReadAllBytes(picture), File.ReadAllBytes(new Uri(stored.PhotoUrl).LocalPath));
+            Assert.Equal(stored.PhotoUrl, HeadlessPlatform.Invoke(() => vm.CurrentAppUser.CurrentPlayer.Avatar));
         }
 
         [Fact]
