@@ -91,12 +91,13 @@ namespace Elmezo.ViewModels
                 var players = await _playerRepository.GetAllPlayersInRoomAsync(CurrentRoom.Id.ToString());
                 var noOfPlayersInRoom = players.Count();
 
-                if (noOfPlayersInRoom >= CurrentRoom.MaxPlayers)
+                // A full room still lets in a player who is already listed in it.
+                if (noOfPlayersInRoom >= CurrentRoom.MaxPlayers && !players.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
                 {
                     await UserDialogs.Instance.AlertAsync("Room is full.", string.Empty, "OK");
                     return;
                 }
-                else if (noOfPlayersInRoom == 1 && players.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
+                else if (players.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
                 {
                     var player = players.FirstOrDefault(p => p.Id == CurrentAppUser.CurrentUser.Id);
 

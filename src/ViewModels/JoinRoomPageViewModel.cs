@@ -205,9 +205,8 @@ namespace Elmezo.ViewModels
 
                 var playerList = await _playerRepository.GetAllPlayersInRoomAsync(roomId);
 
-                // A player already in a full room is also refused here, because the check runs
-                // before the membership test.
-                if (playerList.Count() >= foundRoom.MaxPlayers)
+                // A full room still lets in a player who is already listed in it.
+                if (playerList.Count() >= foundRoom.MaxPlayers && !playerList.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
                 {
                     await Acr.UserDialogs.UserDialogs.Instance.AlertAsync("Room is full.", string.Empty, "OK");
                     return;
