@@ -74,13 +74,14 @@ namespace Elmezo.ViewModels
         
         public async Task OnScanResult(string qrCodeValue)
         {
+            // Scans that arrive while a previous one is being handled are dropped. The scan that
+            // sets IsBusy clears it in the finally block on every exit path, including the early
+            // returns.
+            if (IsBusy)
+                return;
+            IsBusy = true;
             try
             {
-                // Scans that arrive while a previous one is being handled are dropped. The finally
-                // block clears IsBusy on every exit path, including the early returns.
-                if (IsBusy)
-                    return;
-                
                 if (qrCodeValue == null)
                     return;
 
