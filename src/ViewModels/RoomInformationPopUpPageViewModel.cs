@@ -14,6 +14,7 @@ namespace Elmezo.ViewModels
     public class RoomInformationPopUpPageViewModel : ViewModelBase
     {
         private readonly INavigationService _navigationService;
+        private IDisposable _currentRoomListener;
 
         private Room _currentRoom;
         public Room CurrentRoom
@@ -60,18 +61,23 @@ namespace Elmezo.ViewModels
         #region -- Overrides --
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
+            DisposeListener(_currentRoomListener);
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            if (parameters.ContainsKey("CurrentRoom"))
+            // Back from a pop-up opened over this one, the room is already known: listen again.
+            if (parameters.ContainsKey("CurrentRoom") || CurrentRoom != null)
             {
-                CurrentRoom = parameters["CurrentRoom"] as Room;
+                CurrentRoom = parameters["CurrentRoom"] as Room ?? CurrentRoom;
 
-                CrossCloudFirestore.Current.Instance.Collection("CompetitionRooms").Document(CurrentRoom.Id.ToString()).AsObservable()
+                _currentRoomListener = CrossCloudFirestore.Current.Instance.Collection("CompetitionRooms").Document(CurrentRoom.Id.ToString()).AsObservable()
                     .Subscribe(async documentChange =>
                     {
                         CurrentRoom = documentChange.ToObject<Room>();
+                        // A deleted room reads as null; there are no players to count.
+                        if (CurrentRoom == null)
+                            return;
                         IsDoneLoading = false;
                         var players = (await CrossCloudFirestore.Current
                         .Instance
