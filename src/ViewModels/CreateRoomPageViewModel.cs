@@ -298,9 +298,10 @@ namespace Elmezo.ViewModels
             }
             catch (Exception)
             {
-                // Any failure while saving or joining clears the player's room Id; no error is
-                // shown to the user.
+                // Any failure while saving or joining clears the player's room Id and tells the
+                // user.
                 CurrentAppUser.CurrentPlayer.CurrentRoomId = Guid.Empty;
+                UserDialogs.Instance.Alert("Something went wrong in creating the room.", string.Empty, "OK");
             }
             finally
             {

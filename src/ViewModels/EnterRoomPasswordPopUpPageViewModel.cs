@@ -132,6 +132,7 @@ namespace Elmezo.ViewModels
             }
             catch (Exception)
             {
+                UserDialogs.Instance.Alert("Something went wrong in joining the room.", string.Empty, "OK");
             }
             finally
             {

@@ -141,6 +141,7 @@ namespace Elmezo.ViewModels
             }
             catch (Exception)
             {
+                Acr.UserDialogs.UserDialogs.Instance.Alert("Something went wrong in joining the room.", string.Empty, "OK");
             }
             finally
             {

@@ -122,6 +122,7 @@ namespace Elmezo.ViewModels
             }
             catch (Exception)
             {
+                UserDialogs.Instance.Alert("Something went wrong in getting the rooms.", string.Empty, "OK");
             }
             finally
             {
