@@ -139,7 +139,7 @@ namespace Prism.Navigation
             }
             else if (first is PopupPage popup)
             {
-                popup.BackgroundTapped += OnPopupBackgroundTapped;
+                popup.BackgroundClicked += OnPopupBackgroundClicked;
                 await PopupNavigation.PushAsync(popup);
                 NavigatedFrom(leaving);
             }
@@ -233,7 +233,7 @@ namespace Prism.Navigation
             return (NavigationPage)element;
         }
 
-        private static async void OnPopupBackgroundTapped(object sender, EventArgs e)
+        private static async void OnPopupBackgroundClicked(object sender, EventArgs e)
         {
             var popup = (PopupPage)sender;
             if (popup.CloseWhenBackgroundIsClicked)
@@ -244,7 +244,7 @@ namespace Prism.Navigation
         {
             if (page is PopupPage popup && PopupNavigation.PopupStack.Contains(popup))
             {
-                popup.BackgroundTapped -= OnPopupBackgroundTapped;
+                popup.BackgroundClicked -= OnPopupBackgroundClicked;
                 await PopupNavigation.RemovePageAsync(popup);
             }
             else
@@ -267,7 +267,7 @@ namespace Prism.Navigation
         {
             foreach (var popup in PopupNavigation.PopupStack.Reverse())
             {
-                popup.BackgroundTapped -= OnPopupBackgroundTapped;
+                popup.BackgroundClicked -= OnPopupBackgroundClicked;
                 await PopupNavigation.RemovePageAsync(popup);
                 NavigatedFrom(popup);
             }

@@ -44,9 +44,9 @@ namespace Rg.Plugins.Popup.Pages
         }
 
         /// <summary>Raised when the user taps outside the popup's content.</summary>
-        public event EventHandler BackgroundTapped;
+        public event EventHandler BackgroundClicked;
 
         /// <summary>Acts as a tap on the dimmed background around the popup.</summary>
-        public void TapBackground() => BackgroundTapped?.Invoke(this, EventArgs.Empty);
+        public void TapBackground() => BackgroundClicked?.Invoke(this, EventArgs.Empty);
     }
 }
