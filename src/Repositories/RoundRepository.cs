@@ -14,7 +14,7 @@ namespace Elmezo.Repositories
         }
 
         /// <summary>
-        /// Rounds are keyed by round Id, and PlayerRepository nests each round's PlayerAttempts
+        /// Rounds are keyed by round Id, and PlayerAttemptRepository nests each round's PlayerAttempts
         /// under that same document.
         /// </summary>
         public async Task<SolveAttemptRound> GetRoundById(string roundId)
