@@ -19,7 +19,7 @@ using Xunit;
 namespace Elmezo.Tests
 {
     /// <summary>
-    /// The account jobs through the pages' own controls: sign up, e-mail sent, forgot password, log in, create
+    /// The account flows through the pages' own controls: sign up, e-mail sent, forgot password, log in, create
     /// player, start when signed in, log out.
     /// </summary>
     public class AccountTests
@@ -253,8 +253,8 @@ namespace Elmezo.Tests
         [Fact]
         public void StartWhenSignedInRoutesByAccount()
         {
-            var player = NewPlayer("Starter");
-            BootSignedIn(player);
+            var email = NewPlayer("Starter");
+            BootSignedIn(email);
             AtTabs();
             Assert.Equal("Starter", HeadlessPlatform.Invoke(() => ((ViewModelBase)TestApp.CurrentPage.BindingContext).CurrentAppUser.CurrentPlayer.Nickname));
 
@@ -319,7 +319,7 @@ namespace Elmezo.Tests
             var views = TestApp.Views(TestApp.CurrentPage).ToList();
             var button = views.OfType<Button>().FirstOrDefault(b => b.Text == text);
             if (button != null)
-                ((IButtonController)button).SendClicked();
+                button.SendClicked();
             else
                 TapAround(views.OfType<Label>().First(l => l.Text == text || l.FormattedText?.Spans.Any(s => s.Text.Trim() == text) == true));
         });

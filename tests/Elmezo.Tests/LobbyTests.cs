@@ -328,8 +328,8 @@ namespace Elmezo.Tests
         }
 
         /// <summary>
-        /// Runs start with a plain page registered as the competition room (the next issue's page), and gives the
-        /// parameters that page was opened with.
+        /// Runs start with a plain page registered in place of CompetitionRoomTabbedPage, and gives the parameters
+        /// that page was opened with.
         /// </summary>
         static INavigationParameters EnterTheGame(Action start)
         {

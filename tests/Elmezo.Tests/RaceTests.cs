@@ -284,7 +284,7 @@ namespace Elmezo.Tests
             Assert.DoesNotContain(UserDialogs.Shown.Skip(shown), d => d.Message != null && (d.Message.Contains("kicked") || d.Message.Contains("end the game")));
         }
 
-        // The rules the jobs rest on.
+        // The rules a race rests on.
 
         [Fact]
         public void HoldPastHalfASecondArmsTheTimerAndAShorterHoldDoesNot()
