@@ -46,7 +46,7 @@ namespace Elmezo.Tests
         private static void Tap(string text) => TestApp.On(() =>
         {
             Element view = TestApp.Views(TestApp.CurrentPage).First(e => (e as Label)?.Text == text || (e as Button)?.Text == text);
-            if (view is Button button) { ((IButtonController)button).SendClicked(); return; }
+            if (view is Button button) { button.SendClicked(); return; }
             while (!((View)view).GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                 view = view.Parent;
             var tap = ((View)view).GestureRecognizers.OfType<TapGestureRecognizer>().First();
@@ -88,9 +88,9 @@ namespace Elmezo.Tests
         private static string Type(string title, string text) => HeadlessPlatform.Invoke(() =>
         {
             var field = Field(title);
-            ((IElementController)field.Entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            field.Entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             field.Entry.Text = text;
-            ((IElementController)field.Entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            field.Entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
             return field.HasError ? TestApp.Views(field).OfType<Label>().Last().Text : null;
         });
 

@@ -16,7 +16,6 @@ using Plugin.CloudFirestore;
 using Plugin.FirebaseAuth;
 using Prism.Ioc;
 using Prism.Navigation;
-using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Essentials;
@@ -62,7 +61,7 @@ namespace Elmezo.Tests
             var roomId = me.CurrentPlayer.CurrentRoomId.ToString();
             HeadlessPlatform.WaitUntil(() => Status(roomId, me.CurrentPlayer.Id) == "Connecting", what: "Connecting");
 
-            var opened = WithLobbyProbe(() => TestApp.Run(vm.BackToRoomCommand));
+            var opened = LobbyOpenedBy(() => TestApp.Run(vm.BackToRoomCommand));
             var room = Read(() => new RoomRepository().GetRoomById(roomId));
             Assert.Equal(("InLobby", 0f), (room.Status, room.LoadingPercentage));
             Assert.Equal(("Ready", "Ready"), (Status(roomId, me.CurrentPlayer.Id), me.CurrentPlayer.PlayerStatus));
@@ -75,7 +74,7 @@ namespace Elmezo.Tests
             var me = SignIn("Bea");
             var vm = ShowResults(me, false, ("Bea", "11.00 11.00 11.00"), ("Ann", "10.00 10.00 10.00"));
             var roomId = me.CurrentPlayer.CurrentRoomId.ToString();
-            var opened = WithLobbyProbe(() =>
+            var opened = LobbyOpenedBy(() =>
             {
                 TestApp.Run(vm.BackToRoomCommand);
                 TestApp.Run(vm.BackToRoomCommand);
@@ -203,13 +202,13 @@ namespace Elmezo.Tests
             var player = TestApp.WaitForPage<PlayerAttemptsPopUpPage>();
             Assert.Equal("#2|Ann|Rubik's Cube|Best|10.00|Times|10.00, 11.00, 12.00, 13.00, 14.00|Average|12.00", Texts(player));
             TestApp.Run(((PlayerAttemptsPopUpPageViewModel)player.BindingContext).ShareAttemptCommand);
-            TestApp.On(() => ((PopupPage)player).TapBackground());
+            TestApp.On(() => player.TapBackground());
             TestApp.WaitForPage<ScoreSheetResultPage>();
 
             TestApp.On(() => grid.TapCell(1, 4));
             var scramble = TestApp.WaitForPage<ScrambleAttemptPopUpPage>();
             Assert.Equal("Bea|Solve #3|DNF|R U3", string.Join("|", Texts(scramble).Split('|').Take(4)));
-            TestApp.On(() => ((PopupPage)scramble).TapBackground());
+            TestApp.On(() => scramble.TapBackground());
             TestApp.WaitForPage<ScoreSheetResultPage>();
 
             TestApp.Run(sheet.ShareSessionCommand);
@@ -322,7 +321,7 @@ namespace Elmezo.Tests
         /// Runs the action, waits until the app shows /NavPage/LobbyPage and gives the room and the IsFromResults flag
         /// its view model was opened with.
         /// </summary>
-        private static (Room Room, bool IsFromResults) WithLobbyProbe(Action action)
+        private static (Room Room, bool IsFromResults) LobbyOpenedBy(Action action)
         {
             action();
             var lobby = TestApp.ViewModelOf<LobbyPage, LobbyPageViewModel>();
