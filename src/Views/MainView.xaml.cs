@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views {
     public partial class MainView : ContentView {
-        // Named parts of the timer screen, set by InitializeComponent (MainView.2.xaml.cs).
+        // Named parts of the timer screen, set by InitializeComponent (MainView.Layout.cs).
         private StackLayout manualInputView;
         private CustomEntryWithValidation manualTimeInputEntry;
 
