@@ -65,8 +65,8 @@ namespace Elmezo.Views
                 HeaderBackgroundColor = (Color)Application.Current.Resources["RoyalBlueSecondary"]
             };
             foreach (var (mappingName, header) in new[] { ("Position", IndexHeaderTemplate), ("PlayerName", PlayerHeaderTemplate),
-                ("S1", FirstSolveHeaderTemplate), ("S2", SecondSolveHeaderTemplate), ("S3", Solve3HeaderTemplate), ("S4", Solve4HeaderTemplate),
-                ("S5", Solve5HeaderTemplate), ("Best", BestHeaderTemplate), ("Worst", WorstHeaderTemplate), ("Ave", AverageHeaderTemplate) })
+                ("S1", Attempt1HeaderTemplate), ("S2", Attempt2HeaderTemplate), ("S3", Attempt3HeaderTemplate), ("S4", Attempt4HeaderTemplate),
+                ("S5", Attempt5HeaderTemplate), ("Best", BestHeaderTemplate), ("Worst", WorstHeaderTemplate), ("Ave", AverageHeaderTemplate) })
             {
                 average5Grid.Columns.Add(new GridTextColumn { MappingName = mappingName, HeaderTemplate = header });
             }
@@ -91,7 +91,7 @@ namespace Elmezo.Views
                 HeaderBackgroundColor = (Color)Application.Current.Resources["RoyalBlueSecondary"]
             };
             foreach (var (mappingName, header) in new[] { ("Position", IndexHeaderTemplate), ("PlayerName", PlayerHeaderTemplate),
-                ("S1", FirstSolveHeaderTemplate), ("S2", SecondSolveHeaderTemplate), ("S3", Solve3HeaderTemplate),
+                ("S1", Attempt1HeaderTemplate), ("S2", Attempt2HeaderTemplate), ("S3", Attempt3HeaderTemplate),
                 ("Best", BestHeaderTemplate), ("Worst", WorstHeaderTemplate), ("Ave", AverageHeaderTemplate) })
             {
                 mean3Grid.Columns.Add(new GridTextColumn { MappingName = mappingName, HeaderTemplate = header });

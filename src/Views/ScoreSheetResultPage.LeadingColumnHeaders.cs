@@ -21,9 +21,9 @@ namespace Elmezo.Views {
 
         private DataTemplate PlayerHeaderTemplate => CreateHeaderTemplate("Player");
 
-        private DataTemplate FirstSolveHeaderTemplate => CreateHeaderTemplate("1");
+        private DataTemplate Attempt1HeaderTemplate => CreateHeaderTemplate("1");
 
-        private DataTemplate SecondSolveHeaderTemplate => CreateHeaderTemplate("2");
+        private DataTemplate Attempt2HeaderTemplate => CreateHeaderTemplate("2");
 
         private DataTemplate CreateHeaderTemplate(string text) {
             // The factory runs once per header created, so each label reads AccentColor at that

@@ -14,11 +14,11 @@ namespace Elmezo.Views
         /// <summary>
         /// Each access builds a new DataTemplate.
         /// </summary>
-        private DataTemplate Solve3HeaderTemplate => CreateHeaderTemplate("3");
+        private DataTemplate Attempt3HeaderTemplate => CreateHeaderTemplate("3");
 
-        private DataTemplate Solve4HeaderTemplate => CreateHeaderTemplate("4");
+        private DataTemplate Attempt4HeaderTemplate => CreateHeaderTemplate("4");
 
-        private DataTemplate Solve5HeaderTemplate => CreateHeaderTemplate("5");
+        private DataTemplate Attempt5HeaderTemplate => CreateHeaderTemplate("5");
 
         private DataTemplate BestHeaderTemplate => CreateHeaderTemplate("Best");
 

@@ -10,7 +10,7 @@ namespace Elmezo.Views
         /// <summary>
         /// Each property read builds a new DataTemplate.
         /// </summary>
-        public DataTemplate SolveFiveHeaderTemplate => CreateHeaderTemplate("5");
+        public DataTemplate Attempt5HeaderTemplate => CreateHeaderTemplate("5");
 
         public DataTemplate BestHeaderTemplate => CreateHeaderTemplate("Best");
 
