@@ -45,7 +45,7 @@ namespace Elmezo.Views
 
             // This Grid holds two overlapping layers in one cell: the player layout and the
             // empty-slot layout. The triggers decide which one shows.
-            var PlayerView = new Grid();
+            var layersGrid = new Grid();
 
             var PlayerGrid = new Grid
             {
@@ -113,7 +113,7 @@ namespace Elmezo.Views
             // With no row or column set, the badge sits at row 0, column 0, the left Auto column.
             PlayerGrid.Children.Add(HostRoleLayout);
 
-            var xfaCurrentRoleIcon = new Frame
+            var kickPlayerFrame = new Frame
             {
                 Margin = new Thickness(0, 5, 5, 0),
                 Padding = new Thickness(0),
@@ -126,10 +126,10 @@ namespace Elmezo.Views
                 WidthRequest = 20d
             };
             // Column 2 is the right Auto column, opposite the host badge in the same top row.
-            Grid.SetColumn(xfaCurrentRoleIcon, 2);
+            Grid.SetColumn(kickPlayerFrame, 2);
             // The cross only appears when the viewing user is the host and this card belongs to a
             // joiner. Both conditions must hold together.
-            xfaCurrentRoleIcon.Triggers.Add(new MultiTrigger(typeof(Frame))
+            kickPlayerFrame.Triggers.Add(new MultiTrigger(typeof(Frame))
             {
                 Conditions =
                 {
@@ -148,7 +148,7 @@ namespace Elmezo.Views
                 },
                 Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = true } }
             });
-            xfaCurrentRoleIcon.Triggers.Add(new DataTrigger(typeof(Frame))
+            kickPlayerFrame.Triggers.Add(new DataTrigger(typeof(Frame))
             {
                 Binding = new Binding("Id"),
                 Value = new Binding("BindingContext.CurrentAppUser.CurrentPlayer.Id", source: this),
@@ -156,7 +156,7 @@ namespace Elmezo.Views
             });
             // A null PlayerRole becomes "" so that empty slots match, which keeps the kick cross
             // hidden on them.
-            xfaCurrentRoleIcon.Triggers.Add(new DataTrigger(typeof(Frame))
+            kickPlayerFrame.Triggers.Add(new DataTrigger(typeof(Frame))
             {
                 Binding = new Binding("PlayerRole") { TargetNullValue = "" },
                 Value = "",
@@ -170,7 +170,7 @@ namespace Elmezo.Views
             // "." passes the whole player item bound to this card, so the command receives the
             // player rather than a single field.
             kickTapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
-            xfaCurrentRoleIcon.GestureRecognizers.Add(kickTapGesture);
+            kickPlayerFrame.GestureRecognizers.Add(kickTapGesture);
 
             var xfaKickPlayerIcon = new FontAwesomeIcon
             {
@@ -180,8 +180,8 @@ namespace Elmezo.Views
                 TextColor = (Color)FindTemplateResource("AccentColor"),
                 VerticalTextAlignment = TextAlignment.Center
             };
-            xfaCurrentRoleIcon.Content = xfaKickPlayerIcon;
-            PlayerGrid.Children.Add(xfaCurrentRoleIcon);
+            kickPlayerFrame.Content = xfaKickPlayerIcon;
+            PlayerGrid.Children.Add(kickPlayerFrame);
 
             // The placeholder shows both while the avatar loads and when loading fails, so a card
             // never shows an empty image.
@@ -223,7 +223,7 @@ namespace Elmezo.Views
             Grid.SetColumnSpan(lblPlayerStatus, 3);
             lblPlayerStatus.SetBinding(Label.TextProperty, new Binding("PlayerStatus"));
             PlayerGrid.Children.Add(lblPlayerStatus);
-            PlayerView.Children.Add(PlayerGrid);
+            layersGrid.Children.Add(PlayerGrid);
 
             var emptySlotGrid = new Grid
             {
@@ -248,7 +248,7 @@ namespace Elmezo.Views
             };
             emptySlotGrid.Children.Add(emptySlotEllipse);
 
-            var HostIcon = new FontAwesomeIcon
+            var emptySlotIcon = new FontAwesomeIcon
             {
                 FontSize = (double)FindTemplateResource("FontSizeLarge"),
                 HorizontalOptions = LayoutOptions.Center,
@@ -256,10 +256,10 @@ namespace Elmezo.Views
                 TextColor = (Color)FindTemplateResource("RoyalBlueSecondary"),
                 VerticalOptions = LayoutOptions.Center
             };
-            emptySlotGrid.Children.Add(HostIcon);
-            PlayerView.Children.Add(emptySlotGrid);
+            emptySlotGrid.Children.Add(emptySlotIcon);
+            layersGrid.Children.Add(emptySlotGrid);
 
-            playerView.Content = PlayerView;
+            playerView.Content = layersGrid;
             return playerView;
         }
     }

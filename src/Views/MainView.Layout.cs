@@ -89,15 +89,15 @@ namespace Elmezo.Views
             notReadyTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = true });
             layoutTimerDisplay.Triggers.Add(notReadyTrigger);
 
-            var timerTextBackgroundColor = new Button
+            var stopTimerButton = new Button
             {
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
-            timerTextBackgroundColor.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsStartButtonVisible", converter: negateBoolConverter));
-            timerTextBackgroundColor.Behaviors.Add(CommandBehavior("StopTimerCommand", "Clicked"));
-            layoutTimerDisplay.Children.Add(timerTextBackgroundColor);
+            stopTimerButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsStartButtonVisible", converter: negateBoolConverter));
+            stopTimerButton.Behaviors.Add(CommandBehavior("StopTimerCommand", "Clicked"));
+            layoutTimerDisplay.Children.Add(stopTimerButton);
 
             // Backgroud colorün tıklandığı yani süre başlayacağı zaman.
             var timerTextStartTimerButton = new Button
@@ -162,16 +162,16 @@ namespace Elmezo.Views
             scrambleStateGrid.SetBinding(VisualElement.IsVisibleProperty, "IsScrambleStateVisible");
 
             // State cover ve timer back color alanı
-            var layoutScrambleStateCoverAllArea = new Button
+            var layoutScrambleStateLeftCover = new Button
             {
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
-            layoutScrambleStateCoverAllArea.SetBinding(VisualElement.IsVisibleProperty, "IsStartButtonVisible");
-            layoutScrambleStateCoverAllArea.Behaviors.Add(CommandBehavior("ResetTimerCommand", "Pressed"));
-            layoutScrambleStateCoverAllArea.Behaviors.Add(CommandBehavior("StartTimerCommand", "Released"));
-            scrambleStateGrid.Children.Add(layoutScrambleStateCoverAllArea);
+            layoutScrambleStateLeftCover.SetBinding(VisualElement.IsVisibleProperty, "IsStartButtonVisible");
+            layoutScrambleStateLeftCover.Behaviors.Add(CommandBehavior("ResetTimerCommand", "Pressed"));
+            layoutScrambleStateLeftCover.Behaviors.Add(CommandBehavior("StartTimerCommand", "Released"));
+            scrambleStateGrid.Children.Add(layoutScrambleStateLeftCover);
 
             var puzzleStateContainer = new Grid
             {
@@ -225,7 +225,7 @@ namespace Elmezo.Views
             layoutScrambleStateFrame.SetBinding(VisualElement.IsVisibleProperty, "IsManualTimeInputSettingEnabled");
             layoutScrambleStateFrame.GestureRecognizers.Add(Tap("DisplayManualTimeInputCommand"));
             var layoutScrambleStateFrameContent = new StackLayout();
-            var layoutScrambleStateAbovePuzzle = new FontAwesomeIcon
+            var layoutScrambleStateAddTimeIcon = new FontAwesomeIcon
             {
                 FontSize = (double)resources["FontSizeLarge"],
                 HorizontalOptions = LayoutOptions.Center,
@@ -233,7 +233,7 @@ namespace Elmezo.Views
                 TextColor = (Color)resources["RoyalBlueMain"],
                 VerticalOptions = LayoutOptions.Center
             };
-            layoutScrambleStateFrameContent.Children.Add(layoutScrambleStateAbovePuzzle);
+            layoutScrambleStateFrameContent.Children.Add(layoutScrambleStateAddTimeIcon);
             var layoutScrambleStateAddTime = new Label
             {
                 FontFamily = "MontserratSemiBold",
