@@ -104,7 +104,7 @@ namespace Elmezo.Model
                 // A DNF still counted (a mean of three with one DNF) makes the average a DNF.
                 if (singleResults.Any(x => x.ResultTimeSpan == TimeSpan.MaxValue))
                     return TimeSpan.MaxValue;
-                var averageTicks = Convert.ToInt64(singleResults.Average(timespan => timespan.ResultTimeSpan.Ticks));
+                var averageTicks = Convert.ToInt64(singleResults.Average(attempt => attempt.ResultTimeSpan.Ticks));
 
                 return new TimeSpan(averageTicks);
             }

@@ -232,16 +232,16 @@ namespace Elmezo.ViewModels
                     {
                         PlayerAo5Model = GridTappedArgs.RowData as PlayerAo5Model;
 
-                        var max = PlayerAo5Model.PlayerAttempts.Count;
-                        var cnt = 0;
+                        var playerAttemptsCount = PlayerAo5Model.PlayerAttempts.Count;
+                        var counter = 0;
 
                         foreach (var item in PlayerAo5Model.PlayerAttempts)
                         {
                             attemptsText.Append(item.ResultTimeSpan.ConvertToString());
 
-                            cnt++;
+                            counter++;
 
-                            if (cnt != max)
+                            if (counter != playerAttemptsCount)
                             {
                                 attemptsText.Append(", ");
                             }
@@ -257,16 +257,16 @@ namespace Elmezo.ViewModels
                     {
                         PlayerMo3Model = GridTappedArgs.RowData as PlayerMo3Model;
 
-                        var max = PlayerMo3Model.PlayerAttempts.Count;
-                        var cnt = 0;
+                        var playerAttemptsCount = PlayerMo3Model.PlayerAttempts.Count;
+                        var counter = 0;
 
                         foreach (var item in PlayerMo3Model.PlayerAttempts)
                         {
                             attemptsText.Append(item.ResultTimeSpan.ConvertToString());
 
-                            cnt++;
+                            counter++;
 
-                            if (cnt != max)
+                            if (counter != playerAttemptsCount)
                             {
                                 attemptsText.Append(", ");
                             }

@@ -352,7 +352,7 @@ namespace Elmezo.ViewModels
             if (CurrentAppUser.CurrentPlayer.PlayerRole == "Host")
             {
                 FieldPath statusPath = FieldPath.CreateFrom<Room, string>(room => room.Status);
-                FieldPath lPath = FieldPath.CreateFrom<Room, float>(room => room.LoadingPercentage);
+                FieldPath loadingPercentagePath = FieldPath.CreateFrom<Room, float>(room => room.LoadingPercentage);
 
                 var docRef = CrossCloudFirestore
                         .Current
@@ -364,7 +364,7 @@ namespace Elmezo.ViewModels
                 // status InLobby while the loading percentage is still left over from the game.
                 await CrossCloudFirestore.Current.Instance
                     .Batch()
-                    .Update(docRef, lPath, 0)
+                    .Update(docRef, loadingPercentagePath, 0)
                     .Update(docRef, statusPath, "InLobby")
                     .CommitAsync();
 

@@ -171,7 +171,7 @@ namespace Elmezo.ViewModels
                 // Column 0 holds the position and is ignored. A tap on an attempt column is
                 // ignored when that column index, minus one, exceeds the number of attempts the
                 // player has.
-                if (args.RowColumnIndex.ColumnIndex == 0 || args.RowColumnIndex.IsEmpty ||
+                if (args.RowColumnIndex.ColumnIndex == PositionColumnIndex || args.RowColumnIndex.IsEmpty ||
                     rowData.PlayerAttempts.Count < (args.RowColumnIndex.ColumnIndex - 1))
                     return;
                 
@@ -220,7 +220,7 @@ namespace Elmezo.ViewModels
             
             stringBuilder.Append($"Leaderboard:\n");
 
-            List<PlayerAttemptModel> puzzles = new List<PlayerAttemptModel>();
+            List<PlayerAttemptModel> scrambleAttempts = new List<PlayerAttemptModel>();
             if (IsAverageOf5)
             {
                 foreach (var playerModel in PlayerAo5Models)
@@ -252,8 +252,7 @@ namespace Elmezo.ViewModels
                 // Scrambles are taken from the first player's attempts, on the assumption that
                 // every player in the session solved the same scrambles. If the list is empty,
                 // no scrambles are listed.
-                var firstModel = PlayerAo5Models.FirstOrDefault();
-                puzzles = firstModel?.PlayerAttempts ?? puzzles;
+                scrambleAttempts = PlayerAo5Models.FirstOrDefault()?.PlayerAttempts ?? scrambleAttempts;
             }
             else
             {
@@ -279,15 +278,14 @@ namespace Elmezo.ViewModels
 
                 stringBuilder.Append("\n\n");
                 stringBuilder.Append("Scrambles:\n");
-                var firstModel = PlayerMo3Models.FirstOrDefault();
-                puzzles = firstModel?.PlayerAttempts ?? puzzles;
+                scrambleAttempts = PlayerMo3Models.FirstOrDefault()?.PlayerAttempts ?? scrambleAttempts;
             }
 
             
             
-            foreach (var puzzle in puzzles)
+            foreach (var attempt in scrambleAttempts)
             {
-                stringBuilder.Append($"{puzzle.AttemptNumber}. {puzzle.Scramble}\n");
+                stringBuilder.Append($"{attempt.AttemptNumber}. {attempt.Scramble}\n");
             }
             
             // Hands the finished text to the platform share sheet. The view model does not choose
