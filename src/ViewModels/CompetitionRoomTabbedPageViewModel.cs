@@ -606,8 +606,7 @@ namespace Elmezo.ViewModels
                                                     .AsObservable()
                                                     .Subscribe(documentChange =>
                                                     {
-                                                        var _playerAttempts = documentChange.ToObjects<PlayerAttempt>();
-                                                        PlayerAttempts = _playerAttempts.ToArray();
+                                                        PlayerAttempts = documentChange.ToObjects<PlayerAttempt>().ToArray();
                                                     });
 
                     // Each round starts on its first scramble as attempt 1. Later attempts are
@@ -637,8 +636,7 @@ namespace Elmezo.ViewModels
                                             .AsObservable()
                                             .Subscribe(async documentChange =>
                                              {
-                                                 var _players = documentChange.ToObjects<Player>();
-                                                 Players = new ObservableCollection<Player>(_players.ToList());
+                                                 Players = new ObservableCollection<Player>(documentChange.ToObjects<Player>().ToList());
 
                                                  // End of match requires three things. Every player
                                                  // is Done, every player's last solved scramble is
@@ -1031,11 +1029,11 @@ namespace Elmezo.ViewModels
                     PlayerName = player.Nickname,
                     AvatarImage = player.Avatar,
                     PlayerAttempts = PlayerAttempts?.Where(playerAttempt => playerAttempt.PlayerId == player.Id)
-                        .Select(playerAttempt => (PlayerAttemptModel)new PlayerAttemptModel
+                        .Select(playerAttempt => new PlayerAttemptModel
                         {
                             // The attempt number comes from the first attempt sharing this
                             // scramble id, or 0 if none is found.
-                            AttemptNumber = PlayerAttempts.FirstOrDefault(solveAttemptRound => solveAttemptRound.SolveAttemptRoundId == playerAttempt.SolveAttemptRoundId)?.AttemptNumber ?? 0,
+                            AttemptNumber = PlayerAttempts.FirstOrDefault(attempt => attempt.SolveAttemptRoundId == playerAttempt.SolveAttemptRoundId)?.AttemptNumber ?? 0,
                             ResultTimeSpan = playerAttempt.Result == "DNF" ? TimeSpan.MaxValue : playerAttempt.Result.ConvertToTimeSpan(),
                             Scramble = CurrentRound.Scrambles.FirstOrDefault(s => s.AttemptNumber == playerAttempt.AttemptNumber).Scramble
                         }).OrderBy(attempt => attempt.AttemptNumber).ToList()
@@ -1067,9 +1065,9 @@ namespace Elmezo.ViewModels
                     PlayerName = player.Nickname,
                     AvatarImage = player.Avatar,
                     PlayerAttempts = PlayerAttempts?.Where(playerAttempt => playerAttempt.PlayerId == player.Id)
-                        .Select(playerAttempt => (PlayerAttemptModel)new PlayerAttemptModel
+                        .Select(playerAttempt => new PlayerAttemptModel
                         {
-                            AttemptNumber = PlayerAttempts.FirstOrDefault(solveAttemptRound => solveAttemptRound.SolveAttemptRoundId == playerAttempt.SolveAttemptRoundId)?.AttemptNumber ?? 0,
+                            AttemptNumber = PlayerAttempts.FirstOrDefault(attempt => attempt.SolveAttemptRoundId == playerAttempt.SolveAttemptRoundId)?.AttemptNumber ?? 0,
                             ResultTimeSpan = playerAttempt.Result == "DNF" ? TimeSpan.MaxValue : playerAttempt.Result.ConvertToTimeSpan(),
                             Scramble = CurrentRound.Scrambles.FirstOrDefault(s => s.AttemptNumber == playerAttempt.AttemptNumber).Scramble
                         }).OrderBy(attempt => attempt.AttemptNumber).ToList()
@@ -1159,9 +1157,8 @@ namespace Elmezo.ViewModels
         private void AddPlusTwo()
         {
             var plusTwo = new TimeSpan(hours: 0, minutes: 0, seconds: 2);
-            var totalTime = ElapsedTime.Add(plusTwo);
 
-            TimerText = totalTime.ConvertToString();
+            TimerText = ElapsedTime.Add(plusTwo).ConvertToString();
             IsUndoButtonVisible = true;
         }
 
@@ -1346,8 +1343,7 @@ namespace Elmezo.ViewModels
 
                                 ChatModels ??= new ObservableCollection<ChatModel>();
 
-                                var chatObj = obs.Object;
-                                var sender = Players?.FirstOrDefault(p => p.Id == chatObj.SenderId);
+                                var sender = Players?.FirstOrDefault(p => p.Id == obs.Object.SenderId);
                                 ChatModels.Add(new ChatModel { Chat = obs.Object, Username = sender?.Nickname ?? string.Empty, AvatarImage = sender?.Avatar ?? "userplaceholder.png" });
                                 break;
 
@@ -1371,11 +1367,9 @@ namespace Elmezo.ViewModels
                     return;
                 }
 
-                var currentDate = DateTime.UtcNow;
-
                 var newChatObj = new Chat
                 {
-                    Date = currentDate,
+                    Date = DateTime.UtcNow,
                     ParentInboxId = CurrentRound?.Id.ToString(),
                     Content = Message,
                     SenderId = CurrentAppUser.CurrentUser.Id

@@ -286,8 +286,8 @@ namespace Elmezo.ViewModels
 
             LoadingText = _loadingTexts[0];
 
-            // This check runs only after SubscribeToMessages, and the CurrentRoom.Id access there
-            // has already thrown when CurrentRoom is null.
+            // A CurrentRoom parameter that is not a Room has already thrown at the CurrentRoom.Id
+            // access above; this check catches a missing one.
             if (CurrentRoom == null)
             {
                 await UserDialogs.Instance.AlertAsync("Oops. Something went wrong in getting the room details.", null, "OK");
@@ -433,8 +433,7 @@ namespace Elmezo.ViewModels
 
         private void NextTip()
         {
-            var random = new Random();
-            LoadingText = _loadingTexts[random.Next(_loadingTexts.Count)];
+            LoadingText = _loadingTexts[new Random().Next(_loadingTexts.Count)];
         }
 
         private async Task LeaveRoom()
@@ -481,9 +480,7 @@ namespace Elmezo.ViewModels
                 // kick.
                 if (CurrentAppUser.CurrentPlayer.PlayerRole == "Joiner") return;
 
-                bool response = await UserDialogs.Instance.ConfirmAsync($"Do you want to kick {player.Nickname}?", "Kick player", "YES", "NO");
-
-                if (response)
+                if (await UserDialogs.Instance.ConfirmAsync($"Do you want to kick {player.Nickname}?", "Kick player", "YES", "NO"))
                 {
                     await _playerRepository.DeletePlayerInRoomAsync(CurrentRoom.Id, player.Id);
                 }
@@ -594,8 +591,7 @@ namespace Elmezo.ViewModels
                     });
 
                     //For every scramble generated, increment the percentage
-                    float increment = 0.80f / CurrentRoom.NumberOfSolves;
-                    CurrentRoom.LoadingPercentage += increment;
+                    CurrentRoom.LoadingPercentage += 0.80f / CurrentRoom.NumberOfSolves;
 
                     if (currentRound.EventNameCode.Equals("sq1"))
                     {
@@ -640,14 +636,13 @@ namespace Elmezo.ViewModels
 
         #region Chat
         /// <summary>
-        /// The parameter named roundId actually receives the room Id, so chat is stored per room
-        /// under Chats/{roomId}.
+        /// Chat is stored per room under Chats/{roomId}.
         /// </summary>
-        private void SubscribeToMessages(string roundId)
+        private void SubscribeToMessages(string roomId)
         {
             _chatsListener = _firebaseClient
             .Child("Chats")
-            .Child(roundId)
+            .Child(roomId)
             .AsObservable<Chat>()
             .Where(f => f != null)
             .Subscribe(obs =>
@@ -662,11 +657,10 @@ namespace Elmezo.ViewModels
                         // until a message arrives.
                         if (ChatModels == null) ChatModels = new ObservableCollection<ChatModel>();
 
-                        var chatObj = obs.Object;
                         // Sender names come from the current Players list. A sender who is not in
                         // the list, or messages that load before the first players snapshot, get
                         // an empty name and the placeholder avatar.
-                        var player = Players?.FirstOrDefault(p => p.Id == chatObj.SenderId);
+                        var player = Players?.FirstOrDefault(p => p.Id == obs.Object.SenderId);
                         ChatModels.Add(new ChatModel
                         {
                             Chat = obs.Object,
