@@ -53,7 +53,7 @@ namespace Elmezo.ViewModels
                 CrossCloudFirestore.Current.Instance.Collection("AppSettings").Document("Config")
                     .AddSnapshotListener(async (snapshot, error) =>
                     {
-                        await Task.WhenAll(DocumentSnapshot(snapshot, error));
+                        await HandleSettingsSnapshot(snapshot, error);
                     });
             }
             catch (FirebaseAuthException ex)
@@ -73,13 +73,13 @@ namespace Elmezo.ViewModels
 
         #region --- Private Helpers ---
 
-        private async Task DocumentSnapshot(IDocumentSnapshot documentSnapShot, System.Exception error)
+        private async Task HandleSettingsSnapshot(IDocumentSnapshot documentSnapshot, System.Exception error)
         {
             try
             {
                 // A null snapshot gives null settings, and the later checks then fall through to
                 // the user checks.
-                AppSettings appSettings = documentSnapShot?.ToObject<AppSettings>();
+                AppSettings appSettings = documentSnapshot?.ToObject<AppSettings>();
 
                 // The settings are stored before the error check, so a failed read leaves
                 // AppSettings as null.
