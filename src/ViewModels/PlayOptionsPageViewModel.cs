@@ -16,7 +16,7 @@ namespace Elmezo.ViewModels
 
         public ICommand NavigateToCreateRoomPageCommand => new DelegateCommand(async () => await NavigateToCreateRoomPage());
 
-        public ICommand NavigateToJoinRoomOptionsPage => new DelegateCommand(async () => await NavigateToJoinRoomOptions());
+        public ICommand NavigateToJoinRoomOptionsPageCommand => new DelegateCommand(async () => await NavigateToJoinRoomOptions());
 
         public ICommand NavigateToRoomsPageCommand => new DelegateCommand(async () => await NavigateToRoomsPage());
 
@@ -40,8 +40,8 @@ namespace Elmezo.ViewModels
         /// </summary>
         public override async void Initialize(INavigationParameters parameters)
         {
-            // Set only by a successful login, so the pop-up shows once per sign-in, not on every
-            // visit to the tab.
+            // Set on the way into the tabs after start-up, login or player creation, so the pop-up
+            // shows then, not on every visit to the tab.
             if (parameters.ContainsKey("IsAppJustStarted"))
             {
                 // The one-second wait lets the tabbed page finish appearing before the pop-up is

@@ -75,7 +75,7 @@ namespace Elmezo.Tests
             HeadlessPlatform.WaitUntil(() => popUp.AdStatus == "Rewarded", what: "energy claimed without ads");
             TestApp.Run(popUp.ExecuteActionCommand);
             TestApp.WaitForPage<PlayOptionsPage>();
-            TestApp.Run(playOptions.NavigateToJoinRoomOptionsPage);
+            TestApp.Run(playOptions.NavigateToJoinRoomOptionsPageCommand);
             TestApp.WaitForPage<JoinRoomOptionsPopUpPage>();
         }
 
@@ -84,7 +84,7 @@ namespace Elmezo.Tests
         {
             SignIn(energy: 0);
             var playOptions = TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>();
-            TestApp.Run(playOptions.NavigateToJoinRoomOptionsPage);
+            TestApp.Run(playOptions.NavigateToJoinRoomOptionsPageCommand);
             TestApp.WaitForPage<LowEnergyPopUpPage>();
         }
 

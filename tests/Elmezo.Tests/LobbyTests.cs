@@ -302,7 +302,7 @@ namespace Elmezo.Tests
         /// <summary>Joins a room by its ID on JoinRoomPage and waits in its lobby.</summary>
         static LobbyPageViewModel JoinRoom(Guid roomId)
         {
-            TestApp.Run(TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToJoinRoomOptionsPage);
+            TestApp.Run(TestApp.ViewModelOf<PlayOptionsPage, PlayOptionsPageViewModel>().NavigateToJoinRoomOptionsPageCommand);
             TestApp.Run(TestApp.ViewModelOf<JoinRoomOptionsPopUpPage, JoinRoomOptionsPopUpPageViewModel>().JoinUsingRoomIdCommand);
             var join = TestApp.ViewModelOf<JoinRoomPage, JoinRoomPageViewModel>();
             TestApp.On(() => join.RoomIdEntered = roomId.ToString());
