@@ -124,10 +124,10 @@ namespace Elmezo.ViewModels
                 }
 
                 // Nickname will only accept alphanumeric characters, 3-30 chars long.
-                Regex r = new Regex("^[a-zA-Z0-9]+$");
+                Regex nicknamePattern = new Regex("^[a-zA-Z0-9]+$");
                 // The length check and the pattern together allow 3 to 30 ASCII letters or digits,
                 // so "ab" and "a_b" are both rejected.
-                if (PlayerNickname.Length < 3 || PlayerNickname.Length > 30 || !r.IsMatch(PlayerNickname))
+                if (PlayerNickname.Length < 3 || PlayerNickname.Length > 30 || !nicknamePattern.IsMatch(PlayerNickname))
                 {
                     await UserDialogs.Instance.AlertAsync("Nickname should be 3-30 characters and does not contain any special character.", string.Empty, "OK");
                     return;

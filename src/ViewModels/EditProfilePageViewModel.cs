@@ -134,8 +134,8 @@ namespace Elmezo.ViewModels
                 }
 
                 // Nickname will only accept alphanumeric characters, 3-30 chars long.
-                Regex r = new Regex("^[a-zA-Z0-9]+$");
-                if (TempCurrentUser.DisplayName.Length < 3 || TempCurrentUser.DisplayName.Length > 30 || !r.IsMatch(TempCurrentUser.DisplayName))
+                Regex nicknamePattern = new Regex("^[a-zA-Z0-9]+$");
+                if (TempCurrentUser.DisplayName.Length < 3 || TempCurrentUser.DisplayName.Length > 30 || !nicknamePattern.IsMatch(TempCurrentUser.DisplayName))
                 {
                     await UserDialogs.Instance.AlertAsync("Nickname should be 3-30 characters and does not contain any special character.", string.Empty, "OK");
                     return;
