@@ -73,8 +73,7 @@ namespace Elmezo.CustomControls
 
                     // The icon glyph comes from an app-wide resource. It must exist under this
                     // key, or the indexer throws.
-                    var successIcon = Application.Current.Resources["fa-check"].ToString();
-                    subButton.fontAwesomeIcon.Text = successIcon;
+                    subButton.fontAwesomeIcon.Text = Application.Current.Resources["fa-check"].ToString();
 
                     animation.Add(0, 1, new Animation(v => subButton.fontAwesomeIcon.Opacity = v, subButton.fontAwesomeIcon.Opacity, 1));
                     // The width always starts from 50, not the current width. A jump from
@@ -89,8 +88,7 @@ namespace Elmezo.CustomControls
                     subButton.fontAwesomeIcon.IsVisible = true;
                     subButton.buttonText.IsVisible = false;
 
-                    var failIcon = Application.Current.Resources["fa-times"].ToString();
-                    subButton.fontAwesomeIcon.Text = failIcon;
+                    subButton.fontAwesomeIcon.Text = Application.Current.Resources["fa-times"].ToString();
 
                     animation.Add(0, 1, new Animation(v => subButton.fontAwesomeIcon.Opacity = v, subButton.fontAwesomeIcon.Opacity, 1));
                     animation.Add(0, 1, new Animation(v => subButton.WidthRequest = v, 50, 500));

@@ -89,8 +89,7 @@ namespace Elmezo.ViewModels
             // reader throws.
             using (var stream = new StreamReader(assembly.GetManifestResourceStream($"{assembly.GetName().Name}.{resourceName}")))
             {
-                var text = stream.ReadToEnd();
-                _countryList = JsonConvert.DeserializeObject<List<CountryModel>>(text);
+                _countryList = JsonConvert.DeserializeObject<List<CountryModel>>(stream.ReadToEnd());
                 Countries = _countryList;
             }
         }

@@ -99,8 +99,7 @@ namespace Elmezo.ViewModels
 
                 // Only the email is trimmed; the password goes to Firebase exactly as typed, so
                 // leading or trailing spaces become part of it.
-                string email = Email.Trim();
-                var result = await CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(email, Password);
+                var result = await CrossFirebaseAuth.Current.Instance.CreateUserWithEmailAndPasswordAsync(Email.Trim(), Password);
 
                 if (result == null)
                 {

@@ -226,9 +226,7 @@ namespace Elmezo.ViewModels
                         var settings = await CrossCloudFirestore.Current.Instance.Collection("AppSettings")
                                                                .Document("Config")
                                                                .GetAsync();
-                        var appSettings = settings?.ToObject<Entity.AppSettings>();
-
-                        AppConfiguration.AppSettings = appSettings;
+                        AppConfiguration.AppSettings = settings?.ToObject<Entity.AppSettings>();
                     }
                     catch(Exception)
                     {

@@ -98,9 +98,7 @@ namespace Elmezo.ViewModels
             };
             
             // Nothing happens unless the user confirms. Cancelling leaves the session untouched.
-            var isConfirmed = await UserDialogs.Instance.ConfirmAsync(confirmConfig);
-
-            if (isConfirmed)
+            if (await UserDialogs.Instance.ConfirmAsync(confirmConfig))
             {
                 // Firebase sign-out happens before navigating. The absolute "/LoginPage" URI
                 // clears the stack, so Back cannot return to signed-in pages.

@@ -83,9 +83,7 @@ namespace Elmezo.ViewModels
             // falls through to the scramble size.
             if (parameters.ContainsKey("TextSizeToSet"))
             {
-                var textSizeToSet = parameters["TextSizeToSet"].ToString();
-
-                IsTimerText = textSizeToSet == "TimerTextSize";
+                IsTimerText = parameters["TextSizeToSet"].ToString() == "TimerTextSize";
                 if (IsTimerText)
                 {
                     // The default of 55 applies only when nothing has been saved yet; the sample
