@@ -88,31 +88,31 @@ namespace Elmezo.ViewModels
             }
         }
 
-        private ObservableCollection<NumberOfPlayersModel> _numberOfPlayers;
+        private ObservableCollection<NumberOfPlayersModel> _numberOfPlayersModels;
         public ObservableCollection<NumberOfPlayersModel> NumberOfPlayersModels 
         { 
-            get => _numberOfPlayers;
+            get => _numberOfPlayersModels;
             set
             {
                 if (Equals(NumberOfPlayersModels, value))
                     return;
 
-                _numberOfPlayers = value;
+                _numberOfPlayersModels = value;
                 OnPropertyChanged(nameof(SelectNumberOfPlayersCommand));
                 OnPropertyChanged();
             }
         }
 
-        private ObservableCollection<NumberOfSolvesModel> _numberOfSolves;
+        private ObservableCollection<NumberOfSolvesModel> _numberOfSolvesModels;
         public ObservableCollection<NumberOfSolvesModel> NumberOfSolvesModels 
         { 
-            get => _numberOfSolves;
+            get => _numberOfSolvesModels;
             set
             {
                 if (Equals(NumberOfSolvesModels, value))
                     return;
 
-                _numberOfSolves = value;
+                _numberOfSolvesModels = value;
                 OnPropertyChanged(nameof(SelectNumberOfSolvesCommand));
                 OnPropertyChanged();
             }
@@ -270,7 +270,7 @@ namespace Elmezo.ViewModels
         /// Adds the host to the room as Ready before recording the room Id on the player, then
         /// resets navigation to the lobby.
         /// </summary>
-        async Task JoinToToom()
+        async Task JoinToRoom()
         {
             // join the room
             CurrentAppUser.CurrentPlayer.PlayerStatus = "Ready";
@@ -294,7 +294,7 @@ namespace Elmezo.ViewModels
                 if (!await SaveRoom())
                     return;
 
-                await JoinToToom();
+                await JoinToRoom();
             }
             catch (Exception)
             {
@@ -350,7 +350,7 @@ namespace Elmezo.ViewModels
         void InitializeDefaultValues()
         {
             Random rand = new Random();
-            // CurrentRoom can be null here when a CurrentRoom parameter was not a Room.
+            // CurrentRoom starts as a new Room, so this guard does not normally fire.
             if (CurrentRoom == null)
                 CurrentRoom = new Room();
             // Random.Next's upper bound is exclusive, so with 4 titles the index is 0 to 3.
