@@ -89,10 +89,9 @@ namespace Elmezo.ViewModels
                 }
 
                 var players = await _playerRepository.GetAllPlayersInRoomAsync(CurrentRoom.Id.ToString());
-                var noOfPlayersInRoom = players.Count();
 
                 // A full room still lets in a player who is already listed in it.
-                if (noOfPlayersInRoom >= CurrentRoom.MaxPlayers && !players.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
+                if (players.Count() >= CurrentRoom.MaxPlayers && !players.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
                 {
                     await UserDialogs.Instance.AlertAsync("Room is full.", string.Empty, "OK");
                     return;

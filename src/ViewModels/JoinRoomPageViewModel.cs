@@ -79,16 +79,16 @@ namespace Elmezo.ViewModels
                     await Permissions.RequestAsync<Permissions.Camera>();
                 }
 
-                string QrCode = await Xamarin.Forms.DependencyService.Get<IQrScanningService>().ScanAsync();
+                string qrCode = await Xamarin.Forms.DependencyService.Get<IQrScanningService>().ScanAsync();
                 
-                if (QrCode == null)
+                if (qrCode == null)
                 {
                     await Acr.UserDialogs.UserDialogs.Instance.AlertAsync("Something went wrong in scanning QR code.", string.Empty, "OK");
                     return;
                 }
 
                 // A code without the "KYUBR" marker was not made by the app.
-                if (!QrCode.Contains("KYUBR"))
+                if (!qrCode.Contains("KYUBR"))
                 {
                     await Acr.UserDialogs.UserDialogs.Instance.AlertAsync("The QR code scanned was invalid.", string.Empty, "OK");
                     return;
@@ -100,7 +100,7 @@ namespace Elmezo.ViewModels
                 }
 
                 // The room ID is read from between <RoomId> and </RoomId> in the scanned text.
-                string roomId = GetValueFromQrCode(QrCode, "RoomId");
+                string roomId = GetValueFromQrCode(qrCode, "RoomId");
 
                 if (!Guid.TryParse(roomId, out Guid result))
                 {
@@ -229,9 +229,7 @@ namespace Elmezo.ViewModels
 
                 // The player is added only when absent, so rejoining does not overwrite the stored
                 // entry.
-                var foundPlayer = playerList.Any(p => p.Id == CurrentAppUser.CurrentUser.Id);
-
-                if (!foundPlayer)
+                if (!playerList.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
                 {
                     await _playerRepository.AddOrUpdatePlayerInRoomAsync(foundRoom.Id, CurrentAppUser.CurrentPlayer);
                 }

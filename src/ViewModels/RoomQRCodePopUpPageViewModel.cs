@@ -102,7 +102,7 @@ namespace Elmezo.ViewModels
         private async Task CopyToClipboard()
         {
             await Clipboard.SetTextAsync(CurrentRoom.Id.ToString());
-            var text = await Clipboard.GetTextAsync();
+            await Clipboard.GetTextAsync();
 
             UserDialogs.Instance.Toast("Room ID was successfully copied.", TimeSpan.FromSeconds(2));
         }

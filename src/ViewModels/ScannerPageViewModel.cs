@@ -175,12 +175,11 @@ namespace Elmezo.ViewModels
                     return;
                 }
                 
-                var result = await _playerRepository.GetAllPlayersInRoomAsync(roomId);
-                int count = result.Count();
+                var players = await _playerRepository.GetAllPlayersInRoomAsync(roomId);
                 // The room counts as full once the stored player count reaches MaxPlayers, so a
                 // MaxPlayers of 4 admits a fourth player only while three are present. A player
                 // already listed in the room is let in even when it is full.
-                if (count >= foundRoom.MaxPlayers && !result.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
+                if (players.Count() >= foundRoom.MaxPlayers && !players.Any(p => p.Id == CurrentAppUser.CurrentUser.Id))
                 {
                     await UserDialogs.Instance.AlertAsync("Room is full.",
                         string.Empty, "OK");
@@ -190,8 +189,8 @@ namespace Elmezo.ViewModels
                 // The caller keeps the Host role only when they are already in the room and hold
                 // that role there. In that case nothing is written back to the repository.
                 // Everyone else joins as a NotReady Joiner and is saved to the room.
-                if (result.Any(p => p.Id == CurrentAppUser.CurrentUser.Id) &&
-                    result.FirstOrDefault(p => p.Id == CurrentAppUser.CurrentUser.Id).PlayerRole == "Host")
+                if (players.Any(p => p.Id == CurrentAppUser.CurrentUser.Id) &&
+                    players.FirstOrDefault(p => p.Id == CurrentAppUser.CurrentUser.Id).PlayerRole == "Host")
                 {
                     CurrentAppUser.CurrentPlayer.PlayerStatus = PlayerStatusEnum.Ready.ToString();
                     CurrentAppUser.CurrentPlayer.PlayerRole = PlayerRoleEnum.Host.ToString();
