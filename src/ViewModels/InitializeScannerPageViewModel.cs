@@ -36,8 +36,8 @@ namespace Elmezo.ViewModels
             await Task.Delay(500);
 
             // When coming back from the scanner this goes to the tabbed page; otherwise it opens
-            // the scanner as a new root. A missing or non-boolean value makes bool.Parse throw
-            // inside async void.
+            // the scanner as a new root. A non-boolean value makes bool.Parse throw inside
+            // async void.
             if (parameters.ContainsKey("IsFromScannerPage") && bool.Parse(parameters["IsFromScannerPage"].ToString()))
             {
                 await NavigateToTabbedPage(null);
