@@ -3,11 +3,9 @@ using Elmezo.Entity.Enums;
 using Prism.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace Elmezo.Views
 {
-    [XamlFilePath("Pages\\LocalViews\\MainView.xaml")]
     public partial class MainView : ContentView
     {
         /// <summary>
