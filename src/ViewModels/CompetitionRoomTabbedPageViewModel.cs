@@ -1184,31 +1184,26 @@ namespace Elmezo.ViewModels
 
                 if (await UserDialogs.Instance.ConfirmAsync("Do you want to leave the room?", "Quit", "LEAVE", "CANCEL"))
                 {
+                    DisposeListener(_newPlayersListener);
+                    DisposeListener(_playersAttemptsListener);
+                    DisposeListener(_playersStatusListener);
+                    DisposeListener(_chatsListener);
+
                     // If others remain, only this player's entry is removed. A lone player deletes
                     // the whole round instead.
                     if (Players.Count > 1)
                     {
-                        DisposeListener(_newPlayersListener);
-                        DisposeListener(_playersAttemptsListener);
-                        DisposeListener(_playersStatusListener);
-                        DisposeListener(_chatsListener);
-
                         // Set before the delete because _playersRemovedSubscriber is disposed only
                         // after it. Its handler must see this removal as voluntary.
                         _isUserLeftVoluntarily = true;
                         await _playerRepository.DeletePlayerInRoomAsync(_roomId, CurrentAppUser.CurrentPlayer.Id);
-                        DisposeListener(_playersRemovedSubscriber);
                     }
                     else
                     {
                         await _roundRepository.DeleteRoundById(CurrentRound.Id);
-                        DisposeListener(_playersRemovedSubscriber);
-                        DisposeListener(_newPlayersListener);
-                        DisposeListener(_playersAttemptsListener);
-                        DisposeListener(_playersStatusListener);
-                        DisposeListener(_chatsListener);
                     }
 
+                    DisposeListener(_playersRemovedSubscriber);
                     await NavigateToTabbedPage();
                 }
             }
