@@ -282,7 +282,7 @@ namespace Elmezo.Tests
                 var profile = TestApp.ViewModelOf<ProfilePage, ProfilePageViewModel>();
                 if (fromSettings)
                 {
-                    // No control of the profile page opens the settings page; its view model's command does.
+                    // The profile page's settings icon runs this command; ProfileTests taps the icon itself.
                     TestApp.Run(profile.NavigateToSettingPageCommand);
                     TestApp.WaitForPage<SettingsPage>();
                 }
@@ -306,8 +306,6 @@ namespace Elmezo.Tests
 
         private static User StoredUser(string email) => HeadlessPlatform.Invoke(() =>
             CrossCloudFirestore.Current.Instance.Collection("Users").WhereEqualsTo("Email", email).GetAsync()).Result.ToObjects<User>().Single();
-
-
 
         /// <summary>Types into the field of the current page with that title or placeholder.</summary>
         private static void Type(string field, string text) => TestApp.On(() =>

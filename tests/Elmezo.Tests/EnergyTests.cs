@@ -8,7 +8,6 @@ using Elmezo.Services.Interfaces;
 using Elmezo.ViewModels;
 using Elmezo.Views;
 using Plugin.CloudFirestore;
-using Plugin.FirebaseAuth;
 using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Pages;

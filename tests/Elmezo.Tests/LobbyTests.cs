@@ -6,7 +6,6 @@ using Acr.UserDialogs;
 using Elmezo.DataTemplate;
 using Elmezo.Entity;
 using Elmezo.Entity.Enums;
-using Elmezo.Model;
 using Elmezo.Repositories;
 using Elmezo.ViewModels;
 using Elmezo.Views;
@@ -15,7 +14,6 @@ using Firebase.Database.Query;
 using Plugin.CloudFirestore;
 using Plugin.CloudFirestore.Reactive;
 using System.Reactive.Linq;
-using Plugin.FirebaseAuth;
 using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Headless;
@@ -309,7 +307,6 @@ namespace Elmezo.Tests
             TestApp.Run(join.JoinRoomCommand);
             return Lobby();
         }
-
 
         static LobbyPageViewModel Lobby()
         {

@@ -5,7 +5,6 @@ using System.Linq;
 using Acr.UserDialogs;
 using Elmezo.CustomControls;
 using Elmezo.Entity;
-using Elmezo.Repositories;
 using Elmezo.ViewModels;
 using Elmezo.Views;
 using FFImageLoading.Forms;
@@ -34,8 +33,6 @@ namespace Elmezo.Tests
             TestApp.On(() => { var tabs = (TabbedPage)Application.Current.MainPage; tabs.CurrentPage = tabs.Children[1]; });
             return TestApp.ViewModelOf<ProfilePage, ProfilePageViewModel>();
         }
-
-
 
         /// <summary>The views of the page the user sees.</summary>
         private static T[] Find<T>() where T : Element => HeadlessPlatform.Invoke(() => TestApp.Views(TestApp.CurrentPage).OfType<T>().ToArray());

@@ -11,7 +11,6 @@ using Elmezo.Repositories;
 using Elmezo.Services;
 using Elmezo.ViewModels;
 using Elmezo.Views;
-using Plugin.FirebaseAuth;
 using Prism;
 using Prism.Behaviors;
 using Prism.Ioc;

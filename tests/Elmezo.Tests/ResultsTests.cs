@@ -13,7 +13,6 @@ using Elmezo.Repositories;
 using Elmezo.ViewModels;
 using Elmezo.Views;
 using Plugin.CloudFirestore;
-using Plugin.FirebaseAuth;
 using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
@@ -330,7 +329,6 @@ namespace Elmezo.Tests
                 (bool)typeof(LobbyPageViewModel).GetField("_isFromResults", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lobby)));
         }
 
-
         private static T Read<T>(Func<Task<T>> read) => HeadlessPlatform.Invoke(read).Result;
 
         private static string Status(string roomId, Guid playerId) =>
@@ -339,7 +337,6 @@ namespace Elmezo.Tests
         /// <summary>The texts of a page's labels in order, icons and empty ones left out.</summary>
         private static string Texts(Page page) => HeadlessPlatform.Invoke(() => string.Join("|", TestApp.Views(page).OfType<Label>()
             .Where(label => !(label is FontAwesomeIcon)).Select(label => label.FormattedText?.ToString() ?? label.Text).Where(text => !string.IsNullOrEmpty(text))));
-
 
         private static SfDataGrid VisibleGrid() => HeadlessPlatform.Invoke(() =>
             ((StackLayout)((ContentPage)TestApp.CurrentPage).Content).Children.OfType<SfDataGrid>().Single(grid => grid.IsVisible));
